@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class BreakOnEnable : MonoBehaviour
+{
+    void OnEnable()
+    {
+        Debug.Log(name + " was enabled!");
+        Debug.Break();
+    }
+}
