@@ -619,7 +619,7 @@ public class LevelController : MonoBehaviour
 
     Dictionary<int, Queue<ANClip>> _animationMap = new Dictionary<int, Queue<ANClip>>();
 
-    public void ANQueueClip(string id, AnimationClip data, bool playImmediatly, bool reverse, ANType type, float delay, Action OnEventComplete)
+    public void ANQueueClip(string id, AnimationClip data, bool playImmediatly, bool reverse = false, ANType type = ANType.Sequence, float delay = 0.0f, Action OnEventComplete = null)
     {
         // Ids that give the same hash share one queue and one layer.
         int layer = id.GetHashCode();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Tacit.GenericLibrary;
 
 /// <summary>
 /// Tap and focus callbacks come from this receiver, so it must sit on the same object.

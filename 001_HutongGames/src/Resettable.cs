@@ -32,7 +32,7 @@ public class Resettable : MonoBehaviour
 
 	public void Reset() {
 		// The effect plays at both the old and the restored position.
-		OneShotParticleSystemManager.inst.Play("FX_Reset", transform.position);
+		OneShotParticleSystemManager.inst.PlayAt("FX_Reset", transform.position);
 
 		transform.localPosition = resetLocalPosition;
 		transform.localRotation = resetLocalRotation;
@@ -48,6 +48,6 @@ public class Resettable : MonoBehaviour
 			GetComponent<Rigidbody>().isKinematic = false;
 		}
 		
-		OneShotParticleSystemManager.inst.Play("FX_Reset", transform.position);
+		OneShotParticleSystemManager.inst.PlayAt("FX_Reset", transform.position);
 	}
 }

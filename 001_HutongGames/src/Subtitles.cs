@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using HutongGames.PlayMaker;
-using UnityEngine.UI;
 
 /// <summary>
 /// Shows a localised line as a sequence of subtitle pages, each on screen for a time based on its

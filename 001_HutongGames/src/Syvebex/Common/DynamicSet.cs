@@ -43,10 +43,10 @@ namespace Syvebex.Common
             }
             
             resetPoint = prestep ? preStartedResetPoint : defaultResetPoint;
-            // Taken from the last enumerators, whose types every frame shares; a type without $PC
+            // Taken from the last enumerators, whose types every frame shares; a type with neither field
             // leaves a null field and the first reset throws.
-            sourcePC = src.GetType().GetField("$PC", BindingFlags.NonPublic | BindingFlags.Instance);
-            serverPC = svr.GetType().GetField("$PC", BindingFlags.NonPublic | BindingFlags.Instance);
+            sourcePC = src.GetType().GetField("$PC", BindingFlags.NonPublic | BindingFlags.Instance) ?? src.GetType().GetField("<>1__state", BindingFlags.NonPublic | BindingFlags.Instance);
+            serverPC = svr.GetType().GetField("$PC", BindingFlags.NonPublic | BindingFlags.Instance) ?? svr.GetType().GetField("<>1__state", BindingFlags.NonPublic | BindingFlags.Instance);
         }
 
         IEnumerator IEnumerable.GetEnumerator()

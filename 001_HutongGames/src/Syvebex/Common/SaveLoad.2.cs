@@ -3,7 +3,6 @@ using System.IO.IsolatedStorage;
 using System.Threading;
 using UnityEngine;
 using System;
-using Syvebex.Common.Audio;
 using System.Xml.Serialization;
 
 namespace Syvebex.Common

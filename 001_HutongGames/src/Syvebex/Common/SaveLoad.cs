@@ -1,7 +1,6 @@
 using System.IO;
 using UnityEngine;
 using System;
-using Syvebex.Common.Audio;
 using System.Xml.Serialization;
 
 namespace Syvebex.Common

@@ -1,0 +1,47 @@
+// Stand-in for UnityEngine's audio types (AudioSource, AudioClip): plain data, for this project's scripts; playback timing is the player loop's.
+using System;
+
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		int samples;
+		int frequency;
+
+		AudioClip() {}
+
+		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		bool playing;
+
+		public AudioClip clip { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool loop { get; set; }
+		public float time { get; set; }
+		public float spatialBlend { get; set; }
+		public bool isPlaying { get { return playing; } }
+
+		public void Play()
+		{
+			time = 0f;
+			playing = clip != null;
+		}
+		public void Stop()
+		{
+			playing = false;
+			time = 0f;
+		}
+
+		// Moves the playback position by dt scaled by pitch and stops at the clip's end unless looping.
+		internal void Advance(float dt) { throw new NotImplementedException(); }
+	}
+}

@@ -1,0 +1,249 @@
+// Stand-in for UnityEngine's object model (Object, GameObject, Component, Transform, MonoBehaviour) for this project's scripts.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		internal bool destroyed;
+		string objName;
+
+		public virtual string name { get { return objName; } set { objName = value; } }
+
+		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+
+		public static bool operator ==(Object a, Object b)
+		{
+			bool aNull = (object)a == null || a.destroyed;
+			bool bNull = (object)b == null || b.destroyed;
+			if (aNull || bNull) return aNull && bNull;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return o != null; }
+		public override bool Equals(object o) { return o is Object && this == (Object)o; }
+		public override int GetHashCode() { return base.GetHashCode(); }
+
+		public static void Destroy(Object obj) { throw new NotImplementedException(); }
+		public static void Destroy(Object obj, float delay) { throw new NotImplementedException(); }
+		public static void DestroyImmediate(Object obj) { throw new NotImplementedException(); }
+		public static void DontDestroyOnLoad(Object obj) { throw new NotImplementedException(); }
+		public static T Instantiate<T>(T original) where T : Object { throw new NotImplementedException(); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { throw new NotImplementedException(); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { throw new NotImplementedException(); }
+		public static T FindObjectOfType<T>() where T : Object { throw new NotImplementedException(); }
+		public static Object[] FindObjectsOfType(Type type) { throw new NotImplementedException(); }
+		public static T[] FindObjectsOfType<T>() where T : Object { throw new NotImplementedException(); }
+	}
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool activeSelfFlag = true;
+
+		public GameObject() : this("New Game Object") {}
+		public GameObject(string name)
+		{
+			this.name = name;
+			components.Add(new Transform { gameObjectRef = this });
+		}
+		public GameObject(string name, params Type[] types) : this(name)
+		{
+			foreach (var t in types) AddComponent(t);
+		}
+
+		public Transform transform { get { return (Transform)components[0]; } }
+		public GameObject gameObject { get { return this; } }
+		public string tag = "Untagged";
+		public int layer;
+		public bool isStatic;
+
+		public bool activeSelf { get { return activeSelfFlag; } }
+		public bool activeInHierarchy
+		{
+			get { return activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+		}
+		public void SetActive(bool value) { activeSelfFlag = value; }
+
+		public bool CompareTag(string t) { return tag == t; }
+
+		public Component AddComponent(Type type)
+		{
+			var c = (Component)Activator.CreateInstance(type);
+			c.gameObjectRef = this;
+			components.Add(c);
+			return c;
+		}
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
+		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
+		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return transform.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
+
+		public static GameObject Find(string name) { throw new NotImplementedException(); }
+		public static GameObject FindGameObjectWithTag(string tag) { throw new NotImplementedException(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { throw new NotImplementedException(); }
+	}
+
+	public class Component : Object
+	{
+		internal GameObject gameObjectRef;
+
+		public GameObject gameObject { get { return gameObjectRef; } }
+		public Transform transform { get { return gameObjectRef.transform; } }
+		public override string name { get { return gameObjectRef.name; } set { gameObjectRef.name = value; } }
+		public string tag { get { return gameObjectRef.tag; } set { gameObjectRef.tag = value; } }
+		public bool CompareTag(string t) { return gameObjectRef.CompareTag(t); }
+
+		public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
+		public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
+		public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+		}
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			var found = new List<T>();
+			CollectInChildren(transform, includeInactive, found);
+			return found.ToArray();
+		}
+		static void CollectInChildren<T>(Transform t, bool includeInactive, List<T> found)
+		{
+			if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+			found.AddRange(t.gameObject.GetComponents<T>());
+			foreach (Transform child in t) CollectInChildren(child, includeInactive, found);
+		}
+		public T GetComponentInParent<T>()
+		{
+			for (var t = transform; t != null; t = t.parent) {
+				var c = t.gameObject.GetComponent<T>();
+				if (c != null) return c;
+			}
+			return default(T);
+		}
+
+		public void SendMessage(string methodName) { throw new NotImplementedException(); }
+		public void SendMessage(string methodName, object value) { throw new NotImplementedException(); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool enabledFlag = true;
+		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
+		public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public Coroutine StartCoroutine(IEnumerator routine) { throw new NotImplementedException(); }
+		public void StopCoroutine(Coroutine routine) { throw new NotImplementedException(); }
+		public void StopAllCoroutines() { throw new NotImplementedException(); }
+		public void Invoke(string methodName, float time) { throw new NotImplementedException(); }
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform parentRef;
+		internal readonly List<Transform> children = new List<Transform>();
+
+		public Vector3 localPosition { get; set; } = Vector3.zero;
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+
+		public Transform parent
+		{
+			get { return parentRef; }
+			set { SetParent(value, true); }
+		}
+		public void SetParent(Transform newParent) { SetParent(newParent, true); }
+		public void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
+			if (parentRef != null) parentRef.children.Remove(this);
+			parentRef = newParent;
+			if (newParent != null) newParent.children.Add(this);
+			if (worldPositionStays) {
+				position = pos; rotation = rot;
+				Vector3 ps = newParent != null ? newParent.lossyScale : Vector3.one;
+				localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+			}
+		}
+		static float Div(float a, float b) { return b == 0f ? a : a / b; }
+
+		public Transform root { get { return parentRef == null ? this : parentRef.root; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
+
+		public Vector3 position
+		{
+			get { return parentRef == null ? localPosition : parentRef.TransformPoint(localPosition); }
+			set { localPosition = parentRef == null ? value : parentRef.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return parentRef == null ? localRotation : parentRef.rotation * localRotation; }
+			set { localRotation = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value; }
+		}
+		public Vector3 lossyScale
+		{
+			get { return parentRef == null ? localScale : Vector3.Scale(parentRef.lossyScale, localScale); }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			return position + rotation * Vector3.Scale(lossyScale, p);
+		}
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 local = Quaternion.Inverse(rotation) * (p - position);
+			Vector3 s = lossyScale;
+			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
+		}
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+		public void Rotate(Vector3 eulers, Space relativeTo)
+		{
+			Quaternion q = Quaternion.Euler(eulers);
+			if (relativeTo == Space.Self) localRotation = localRotation * q;
+			else rotation = q * rotation;
+		}
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+
+		public Transform Find(string path)
+		{
+			Transform t = this;
+			foreach (var part in path.Split('/')) {
+				t = t.children.FirstOrDefault(c => c.name == part);
+				if (t == null) return null;
+			}
+			return t;
+		}
+		public bool IsChildOf(Transform other)
+		{
+			for (var t = this; t != null; t = t.parentRef) if (t == other) return true;
+			return false;
+		}
+	}
+
+	public enum Space { World, Self }
+}
