@@ -23,6 +23,7 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		AnimationEvent[] clipEvents = new AnimationEvent[0];
+		internal AnimationEvent[] sortedEvents { get { return clipEvents; } }
 
 		// Set by whoever builds the clip: this stand-in has no curves to measure.
 		public float length { get; set; }
@@ -121,11 +122,61 @@ namespace UnityEngine
 			s.time = 0f;
 		}
 
-		// Applies the enabled states at their current times.
-		public void Sample() { throw new NotImplementedException(); }
+		// Applies the enabled states at their current times: there is no pose here, so nothing changes and no event fires.
+		public void Sample() {}
 
 		// Advances the enabled states by dt * speed, firing clip events crossed, and stops them at either end unless looping.
-		internal void Advance(float dt) { throw new NotImplementedException(); }
+		internal void Advance(float dt)
+		{
+			foreach (var s in states.ToList()) {
+				if (!s.enabled || !states.Contains(s)) continue;
+				float len = s.length, from = s.time, to = from + dt * s.speed;
+				if (to == from) continue;
+				bool loop = (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong) && len > 0f;
+				if (to > from) {
+					if (to < len) {
+						s.time = to;
+						Fire(s, from, to, false);
+					} else if (loop) {
+						s.time = to % len;
+						Fire(s, from, len, true);
+						Fire(s, 0f, s.time, false);
+					} else {
+						if (s.wrapMode == WrapMode.ClampForever) s.time = len;
+						else StopState(s);
+						if (from < len) Fire(s, from, len, true);
+					}
+				} else {
+					if (to > 0f) {
+						s.time = to;
+						Fire(s, to, from, false);
+					} else if (loop) {
+						s.time = len + to % len;
+						Fire(s, 0f, from, true);
+						Fire(s, s.time, len, false);
+					} else {
+						if (s.wrapMode == WrapMode.ClampForever) s.time = 0f;
+						else StopState(s);
+						if (from > 0f) Fire(s, 0f, from, true);
+					}
+				}
+			}
+		}
+
+		// Sends the events between lo and hi in the direction of travel: the time left from is included, the time
+		// reached only when it is the clip's end (atEnd). A state that starts at the end it runs to fires nothing.
+		void Fire(AnimationState s, float lo, float hi, bool atEnd)
+		{
+			bool forward = s.speed > 0f;
+			var crossed = s.clip.sortedEvents.Where(e => forward
+				? e.time >= lo && (e.time < hi || atEnd && e.time == hi)
+				: e.time <= hi && (e.time > lo || atEnd && e.time == lo));
+			if (!forward) crossed = crossed.Reverse();
+			foreach (var e in crossed.ToList()) {
+				e.animationState = s;
+				Messaging.Send(gameObject, e.functionName, e);
+			}
+		}
 	}
 
 	public struct AnimatorStateInfo
@@ -171,8 +222,16 @@ namespace UnityEngine
 			return (int)~crc;
 		}
 
-		// Advances each layer's normalised time by dt * speed / state length.
-		internal void Advance(float dt) { throw new NotImplementedException(); }
+		// Advances each layer's normalised time by dt * speed, each state lasting one second (no clips here);
+		// the time runs on past either end.
+		internal void Advance(float dt)
+		{
+			foreach (int layer in layers.Keys.ToList()) {
+				var info = layers[layer];
+				info.normalizedTime += dt * speed;
+				layers[layer] = info;
+			}
+		}
 	}
 
 	public struct Keyframe

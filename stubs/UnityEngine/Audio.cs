@@ -30,9 +30,10 @@ namespace UnityEngine
 		public float spatialBlend { get; set; }
 		public bool isPlaying { get { return playing; } }
 
+		// A negative pitch plays from the end backwards.
 		public void Play()
 		{
-			time = 0f;
+			time = pitch < 0f && clip != null ? clip.length : 0f;
 			playing = clip != null;
 		}
 		public void Stop()
@@ -42,6 +43,17 @@ namespace UnityEngine
 		}
 
 		// Moves the playback position by dt scaled by pitch and stops at the clip's end unless looping.
-		internal void Advance(float dt) { throw new NotImplementedException(); }
+		internal void Advance(float dt)
+		{
+			if (!playing || pitch == 0f) return;
+			if (clip == null) {
+				Stop();
+				return;
+			}
+			float len = clip.length, t = time + dt * pitch;
+			if (t >= 0f && t < len) time = t;
+			else if (loop && len > 0f) time = (t % len + len) % len;
+			else Stop();
+		}
 	}
 }

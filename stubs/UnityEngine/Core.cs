@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		internal bool destroyed;
+		internal bool destroyed, awoken;
 		string objName;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
@@ -27,28 +27,37 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is Object && this == (Object)o; }
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		public static void Destroy(Object obj) { throw new NotImplementedException(); }
-		public static void Destroy(Object obj, float delay) { throw new NotImplementedException(); }
-		public static void DestroyImmediate(Object obj) { throw new NotImplementedException(); }
-		public static void DontDestroyOnLoad(Object obj) { throw new NotImplementedException(); }
-		public static T Instantiate<T>(T original) where T : Object { throw new NotImplementedException(); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { throw new NotImplementedException(); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { throw new NotImplementedException(); }
-		public static T FindObjectOfType<T>() where T : Object { throw new NotImplementedException(); }
-		public static Object[] FindObjectsOfType(Type type) { throw new NotImplementedException(); }
-		public static T[] FindObjectsOfType<T>() where T : Object { throw new NotImplementedException(); }
+		public static void Destroy(Object obj) { Destroy(obj, 0f); }
+		public static void Destroy(Object obj, float delay) { if ((object)obj != null) Lifecycle.ScheduleDestroy(obj, Time.time + delay); }
+		public static void DestroyImmediate(Object obj) { Lifecycle.DestroyNow(obj); }
+		public static void DontDestroyOnLoad(Object obj)
+		{
+			var go = obj as GameObject ?? ((Component)obj).gameObject;
+			go.transform.root.gameObject.dontDestroyOnLoad = true;
+		}
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+		{
+			return (T)Cloner.Instantiate(original, t => { t.position = position; t.rotation = rotation; });
+		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation); }
+		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectsOfType(typeof(T)).FirstOrDefault(); }
+		public static Object[] FindObjectsOfType(Type type) { return Scene.Active(type, false).ToArray(); }
+		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	}
 
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelfFlag = true;
+		internal bool isAsset, dontDestroyOnLoad;
 
 		public GameObject() : this("New Game Object") {}
 		public GameObject(string name)
 		{
 			this.name = name;
 			components.Add(new Transform { gameObjectRef = this });
+			Scene.all.Add(this);
 		}
 		public GameObject(string name, params Type[] types) : this(name)
 		{
@@ -66,7 +75,14 @@ namespace UnityEngine
 		{
 			get { return activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
-		public void SetActive(bool value) { activeSelfFlag = value; }
+		public void SetActive(bool value)
+		{
+			if (activeSelfFlag == value) return;
+			activeSelfFlag = value;
+			Lifecycle.Refresh(this);
+		}
+		// In the scene (not a prefab asset) and not destroyed.
+		internal bool inScene { get { return !destroyed && !transform.root.gameObject.isAsset; } }
 
 		public bool CompareTag(string t) { return tag == t; }
 
@@ -75,6 +91,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(type);
 			c.gameObjectRef = this;
 			components.Add(c);
+			Lifecycle.Refresh(c);
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -88,9 +105,18 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
 
-		public static GameObject Find(string name) { throw new NotImplementedException(); }
-		public static GameObject FindGameObjectWithTag(string tag) { throw new NotImplementedException(); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { throw new NotImplementedException(); }
+		public static GameObject Find(string name)
+		{
+			var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+			foreach (var go in Scene.ActiveObjects()) {
+				if (go.name != parts[0] || (name.StartsWith("/") && go.transform.parent != null)) continue;
+				var t = parts.Length == 1 ? go.transform : go.transform.Find(parts[1]);
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return Scene.ActiveObjects().Where(go => go.tag == tag).ToArray(); }
 	}
 
 	public class Component : Object
@@ -133,23 +159,30 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { throw new NotImplementedException(); }
-		public void SendMessage(string methodName, object value) { throw new NotImplementedException(); }
+		public void SendMessage(string methodName) { Messaging.Send(gameObject, methodName); }
+		public void SendMessage(string methodName, object value) { Messaging.Send(gameObject, methodName, value); }
 	}
 
 	public class Behaviour : Component
 	{
 		internal bool enabledFlag = true;
-		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
+		internal bool enabledNotified;
+		public bool enabled
+		{
+			get { return enabledFlag; }
+			set { if (enabledFlag == value) return; enabledFlag = value; Lifecycle.Refresh(this); }
+		}
 		public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		public Coroutine StartCoroutine(IEnumerator routine) { throw new NotImplementedException(); }
-		public void StopCoroutine(Coroutine routine) { throw new NotImplementedException(); }
-		public void StopAllCoroutines() { throw new NotImplementedException(); }
-		public void Invoke(string methodName, float time) { throw new NotImplementedException(); }
+		internal bool started;
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
+		public void StopAllCoroutines() { Coroutine.StopAll(this); }
+		public void Invoke(string methodName, float time) { Lifecycle.invokes.Add(new Lifecycle.Invocation(this, methodName, Time.time + time)); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
@@ -179,6 +212,7 @@ namespace UnityEngine
 				Vector3 ps = newParent != null ? newParent.lossyScale : Vector3.one;
 				localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
+			Lifecycle.Refresh(gameObject);
 		}
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 

@@ -1,6 +1,11 @@
 // Stand-in for UnityEngine's host services (Debug, Time, Application, Input, Screen, PlayerPrefs, Resources, coroutines, attributes) for this project's scripts.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -20,13 +25,23 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float deltaTime { get { throw new NotImplementedException(); } }
-		public static float smoothDeltaTime { get { throw new NotImplementedException(); } }
-		public static float fixedDeltaTime { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-		public static float time { get { throw new NotImplementedException(); } }
-		public static float fixedTime { get { throw new NotImplementedException(); } }
-		public static float realtimeSinceStartup { get { throw new NotImplementedException(); } }
-		public static float timeScale { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+		static float frameDelta;
+		internal static bool inFixedStep;
+
+		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta * timeScale; } }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float time { get; private set; }
+		public static float fixedTime { get; internal set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+
+		internal static void BeginFrame(float delta)
+		{
+			frameDelta = delta;
+			time += delta * timeScale;
+			realtimeSinceStartup += delta;
+		}
 	}
 
 	public enum RuntimePlatform { WindowsEditor, WindowsPlayer, Android }
@@ -36,12 +51,12 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
 		public static bool isPlaying { get; set; }
 		public static int targetFrameRate { get; set; }
-		public static string persistentDataPath { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-		public static string loadedLevelName { get { throw new NotImplementedException(); } }
-		public static void LoadLevel(string name) { throw new NotImplementedException(); }
-		public static void LoadLevel(int index) { throw new NotImplementedException(); }
-		public static AsyncOperation LoadLevelAsync(string name) { throw new NotImplementedException(); }
-		public static AsyncOperation LoadLevelAsync(int index) { throw new NotImplementedException(); }
+		public static string persistentDataPath { get; set; } = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PuzzleGame");
+		public static string loadedLevelName { get { return SceneLoader.loadedName; } }
+		public static void LoadLevel(string name) { LoadLevel(SceneLoader.IndexOf(name)); }
+		public static void LoadLevel(int index) { SceneLoader.Request(index); }
+		public static AsyncOperation LoadLevelAsync(string name) { return LoadLevelAsync(SceneLoader.IndexOf(name)); }
+		public static AsyncOperation LoadLevelAsync(int index) { return SceneLoader.Request(index); }
 	}
 
 	public static class SystemInfo
@@ -57,36 +72,137 @@ namespace UnityEngine
 
 	public enum KeyCode { None = 0, Space = 32, Escape = 27, F = 102, JoystickButton7 = 337 }
 
+	// The host sets the state; Down/Up edges last the one frame after the change.
 	public static class Input
 	{
-		public static float GetAxis(string axisName) { throw new NotImplementedException(); }
-		public static float GetAxisRaw(string axisName) { throw new NotImplementedException(); }
-		public static bool GetButton(string buttonName) { throw new NotImplementedException(); }
-		public static bool GetButtonDown(string buttonName) { throw new NotImplementedException(); }
-		public static bool GetButtonUp(string buttonName) { throw new NotImplementedException(); }
-		public static bool GetKey(KeyCode key) { throw new NotImplementedException(); }
-		public static bool GetKeyDown(KeyCode key) { throw new NotImplementedException(); }
-		public static bool GetKeyUp(KeyCode key) { throw new NotImplementedException(); }
-		public static bool GetMouseButton(int button) { throw new NotImplementedException(); }
-		public static bool GetMouseButtonDown(int button) { throw new NotImplementedException(); }
-		public static bool GetMouseButtonUp(int button) { throw new NotImplementedException(); }
-		public static string[] GetJoystickNames() { throw new NotImplementedException(); }
+		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		static readonly HashSet<string> held = new HashSet<string>(), now = new HashSet<string>(), before = new HashSet<string>();
+		static string[] joystickNames = new string[0];
+
+		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
+		public static void SetButton(string buttonName, bool down) { Set("button:" + buttonName, down); }
+		public static void SetKey(KeyCode key, bool down) { Set("key:" + key, down); }
+		public static void SetMouseButton(int button, bool down) { Set("mouse:" + button, down); }
+		public static void SetJoystickNames(params string[] names) { joystickNames = names; }
+		static void Set(string id, bool down) { if (down) held.Add(id); else held.Remove(id); }
+
+		internal static void BeginFrame()
+		{
+			before.Clear(); before.UnionWith(now);
+			now.Clear(); now.UnionWith(held);
+		}
+		static bool Held(string id) { return now.Contains(id); }
+		static bool Down(string id) { return now.Contains(id) && !before.Contains(id); }
+		static bool Up(string id) { return !now.Contains(id) && before.Contains(id); }
+
+		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
+		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+		public static bool GetButton(string buttonName) { return Held("button:" + buttonName); }
+		public static bool GetButtonDown(string buttonName) { return Down("button:" + buttonName); }
+		public static bool GetButtonUp(string buttonName) { return Up("button:" + buttonName); }
+		public static bool GetKey(KeyCode key) { return Held("key:" + key); }
+		public static bool GetKeyDown(KeyCode key) { return Down("key:" + key); }
+		public static bool GetKeyUp(KeyCode key) { return Up("key:" + key); }
+		public static bool GetMouseButton(int button) { return Held("mouse:" + button); }
+		public static bool GetMouseButtonDown(int button) { return Down("mouse:" + button); }
+		public static bool GetMouseButtonUp(int button) { return Up("mouse:" + button); }
+		public static string[] GetJoystickNames() { return joystickNames; }
 	}
 
+	// Kept in a file under Application.persistentDataPath, written on every change.
 	public static class PlayerPrefs
 	{
-		public static bool HasKey(string key) { throw new NotImplementedException(); }
-		public static int GetInt(string key) { throw new NotImplementedException(); }
-		public static int GetInt(string key, int defaultValue) { throw new NotImplementedException(); }
-		public static void SetInt(string key, int value) { throw new NotImplementedException(); }
-		public static void DeleteAll() { throw new NotImplementedException(); }
-		public static void Save() { throw new NotImplementedException(); }
+		static Dictionary<string, int> ints;
+		static string loadedFrom;
+
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+
+		static Dictionary<string, int> Ints
+		{
+			get {
+				if (ints == null || loadedFrom != FilePath) {
+					loadedFrom = FilePath;
+					ints = new Dictionary<string, int>();
+					if (File.Exists(FilePath))
+						foreach (var line in File.ReadAllLines(FilePath)) {
+							int tab = line.LastIndexOf('\t');
+							if (tab > 0) ints[line.Substring(0, tab)] = int.Parse(line.Substring(tab + 1));
+						}
+				}
+				return ints;
+			}
+		}
+
+		public static bool HasKey(string key) { return Ints.ContainsKey(key); }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { int v; return Ints.TryGetValue(key, out v) ? v : defaultValue; }
+		public static void SetInt(string key, int value) { Ints[key] = value; Save(); }
+		public static void DeleteAll() { Ints.Clear(); Save(); }
+		public static void Save()
+		{
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllLines(FilePath, Ints.Select(p => p.Key + "\t" + p.Value).ToArray());
+		}
 	}
 
+	// Loads from the Resources folder beside the program: text files as TextAsset, images as Texture2D, and a JSON file as
+	// an object of the type its "$type" names (or the type asked for), its object fields given as resource paths.
 	public static class Resources
 	{
-		public static Object Load(string path) { throw new NotImplementedException(); }
-		public static Object Load(string path, Type systemTypeInstance) { throw new NotImplementedException(); }
+		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			Object obj;
+			if (!loaded.TryGetValue(path, out obj)) {
+				obj = LoadFile(path, systemTypeInstance);
+				if (obj != null) loaded[path] = obj;
+			}
+			return systemTypeInstance.IsInstanceOfType(obj) ? obj : null;
+		}
+
+		static Object LoadFile(string path, Type type)
+		{
+			var full = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", path);
+			var dir = Path.GetDirectoryName(full);
+			var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault() : null;
+			if (file == null) return null;
+			Object obj;
+			switch (Path.GetExtension(file).ToLowerInvariant()) {
+				case ".png": case ".jpg":
+					var tex = new Texture2D(2, 2);
+					tex.LoadImage(File.ReadAllBytes(file));
+					obj = tex;
+					break;
+				case ".json":
+					var json = JObject.Parse(File.ReadAllText(file));
+					var typeName = (string)json["$type"];
+					var t = typeName == null ? type : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).First(x => x != null);
+					json.Remove("$type");
+					obj = (Object)Activator.CreateInstance(t, true);
+					var serializer = new JsonSerializer();
+					serializer.Converters.Add(new ResourcePathConverter());
+					serializer.Populate(json.CreateReader(), obj);
+					break;
+				default:
+					obj = new TextAsset(File.ReadAllText(file));
+					break;
+			}
+			obj.name = Path.GetFileName(path);
+			return obj;
+		}
+
+		class ResourcePathConverter : JsonConverter
+		{
+			public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				return reader.Value == null ? null : Load((string)reader.Value, objectType);
+			}
+			public override bool CanWrite { get { return false; } }
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
+		}
 	}
 
 	public class ScriptableObject : Object
@@ -107,7 +223,6 @@ namespace UnityEngine
 	}
 
 	public class YieldInstruction {}
-	public sealed class Coroutine : YieldInstruction {}
 	public sealed class WaitForSeconds : YieldInstruction
 	{
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }

@@ -14,6 +14,7 @@ namespace UnityEngine
 
 		readonly List<Particle> alive = new List<Particle>();
 		bool playing;
+		float elapsed;
 
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
@@ -22,8 +23,14 @@ namespace UnityEngine
 		public int maxParticles { get; set; } = 1000;
 		public bool isPlaying { get { return playing; } }
 
-		// withChildren also reaches the particle systems below this one.
-		public void Play(bool withChildren = true) { foreach (var ps in Affected(withChildren)) ps.playing = true; }
+		// withChildren also reaches the particle systems below this one. Playing a stopped system starts it from the beginning.
+		public void Play(bool withChildren = true)
+		{
+			foreach (var ps in Affected(withChildren)) {
+				if (!ps.playing) ps.elapsed = 0f;
+				ps.playing = true;
+			}
+		}
 		// Stops emitting; live particles stay.
 		public void Stop(bool withChildren = true) { foreach (var ps in Affected(withChildren)) ps.playing = false; }
 		public void Clear(bool withChildren = true) { foreach (var ps in Affected(withChildren)) ps.alive.Clear(); }
@@ -46,6 +53,11 @@ namespace UnityEngine
 		}
 
 		// Runs the system's time by dt * playbackSpeed and stops it after duration unless looping.
-		internal void Advance(float dt) { throw new NotImplementedException(); }
+		internal void Advance(float dt)
+		{
+			if (!playing) return;
+			elapsed += dt * playbackSpeed;
+			if (!loop && elapsed >= duration) playing = false;
+		}
 	}
 }

@@ -1,6 +1,10 @@
 // Stand-in for UnityEngine's rendering and display types (renderers, materials, textures, text, lights, gizmos): plain data, for this project's scripts.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -113,17 +117,56 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
+		int[] argb;	// one 32-bit ARGB value a pixel, rows from the top
+
 		public Texture2D(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
+			argb = new int[width * height];
 		}
 
 		public int width { get; private set; }
 		public int height { get; private set; }
 
-		public byte[] EncodeToPNG() { throw new NotImplementedException(); }
-		public bool LoadImage(byte[] data) { throw new NotImplementedException(); }
+		public byte[] EncodeToPNG()
+		{
+			using (var bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb)) {
+				var data = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+				for (int y = 0; y < height; y++)
+					Marshal.Copy(argb, y * width, data.Scan0 + y * data.Stride, width);
+				bmp.UnlockBits(data);
+				using (var stream = new MemoryStream()) {
+					bmp.Save(stream, ImageFormat.Png);
+					return stream.ToArray();
+				}
+			}
+		}
+
+		// Replaces the size and pixels with the decoded image; false (texture unchanged) when data is no image.
+		public bool LoadImage(byte[] data)
+		{
+			Bitmap bmp;
+			int w, h;
+			try {
+				bmp = new Bitmap(new MemoryStream(data));
+				w = bmp.Width;	// Mono's GDI+ may only fail here on bad data
+				h = bmp.Height;
+			} catch (ArgumentException) {
+				return false;
+			}
+			using (bmp) {
+				var pixels = new int[w * h];
+				var locked = bmp.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+				for (int y = 0; y < h; y++)
+					Marshal.Copy(locked.Scan0 + y * locked.Stride, pixels, y * w, w);
+				bmp.UnlockBits(locked);
+				width = w;
+				height = h;
+				argb = pixels;
+			}
+			return true;
+		}
 	}
 
 	public class Sprite : Object {}

@@ -9,6 +9,11 @@ namespace Syvebex.Common
 	public static partial class SaveLoad
 	{
 		/// <summary>
+		/// The server folder that BackupFiles uploads into.
+		/// </summary>
+		public static string backupBasePath = "ftp://203.0.113.10/SaveLoad_Backups";
+
+		/// <summary>
 		/// Uploads every existing save file into a new server folder, one per run. ValidateUsage
 		/// throws unless SaveLoad is initialised and idle.
 		/// </summary>
@@ -18,7 +23,7 @@ namespace Syvebex.Common
 
 			Debug.Log("Backing up SaveLoad files...");
 
-			string basePath = "ftp://203.0.113.10/SaveLoad_Backups";
+			string basePath = backupBasePath;
 
 			Debug.LogFormat("Creating {0}...", basePath);
 			Misc.TryMakeFTPFolder(basePath);
