@@ -1,5 +1,4 @@
 // Stand-in for the Oculus SDK's manager and its HMD display (OVRManager, OVRDisplay).
-using System;
 
 public static class OVRManager
 {
@@ -8,5 +7,8 @@ public static class OVRManager
 
 public class OVRDisplay
 {
-	public void RecenterPose() { throw new NotImplementedException(); }
+	// How many times the game asked to recentre the HMD; the host reads it.
+	public int recenterCount { get; private set; }
+
+	public void RecenterPose() { recenterCount++; }
 }

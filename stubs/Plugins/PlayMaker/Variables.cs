@@ -5,6 +5,7 @@ using UnityEngine;
 
 namespace HutongGames.PlayMaker
 {
+	[Serializable]
 	public abstract class NamedVariable
 	{
 		protected NamedVariable() : this(string.Empty) {}
@@ -17,6 +18,7 @@ namespace HutongGames.PlayMaker
 		public abstract object RawValue { get; set; }
 	}
 
+	[Serializable]
 	public class FsmBool : NamedVariable
 	{
 		public FsmBool() {}
@@ -28,6 +30,7 @@ namespace HutongGames.PlayMaker
 		public static implicit operator FsmBool(bool value) { return new FsmBool { Value = value }; }
 	}
 
+	[Serializable]
 	public class FsmInt : NamedVariable
 	{
 		public FsmInt() {}
@@ -39,6 +42,7 @@ namespace HutongGames.PlayMaker
 		public static implicit operator FsmInt(int value) { return new FsmInt { Value = value }; }
 	}
 
+	[Serializable]
 	public class FsmFloat : NamedVariable
 	{
 		public FsmFloat() {}
@@ -46,8 +50,11 @@ namespace HutongGames.PlayMaker
 
 		public float Value { get; set; }
 		public override object RawValue { get { return Value; } set { Value = (float)value; } }
+
+		public static implicit operator FsmFloat(float value) { return new FsmFloat { Value = value }; }
 	}
 
+	[Serializable]
 	public class FsmString : NamedVariable
 	{
 		public FsmString() {}
@@ -59,6 +66,7 @@ namespace HutongGames.PlayMaker
 		public static implicit operator FsmString(string value) { return new FsmString { Value = value }; }
 	}
 
+	[Serializable]
 	public class FsmObject : NamedVariable
 	{
 		public FsmObject() { ObjectType = typeof(UnityEngine.Object); }
@@ -67,6 +75,8 @@ namespace HutongGames.PlayMaker
 		public UnityEngine.Object Value { get; set; }
 		public Type ObjectType { get; set; }
 		public override object RawValue { get { return Value; } set { Value = (UnityEngine.Object)value; } }
+
+		public static implicit operator FsmObject(UnityEngine.Object value) { return new FsmObject { Value = value }; }
 	}
 
 	public enum OwnerDefaultOption
@@ -76,15 +86,21 @@ namespace HutongGames.PlayMaker
 	}
 
 	// The FSM's owner, or a given object.
+	[Serializable]
 	public class FsmOwnerDefault
 	{
 		public OwnerDefaultOption OwnerOption { get; set; }
 		public GameObject GameObject { get; set; }
 	}
 
-	// A reference to a variable of any type (CallMethod's parameters and result).
+	// A reference to a variable of any type (CallMethod's parameters and result): an FSM or global
+	// variable, one named for the FSM to bind when it starts, or a holder of a fixed value.
+	[Serializable]
 	public class FsmVar
 	{
+		public FsmVar() {}
+		public FsmVar(NamedVariable variable) { NamedVar = variable; }
+
 		public NamedVariable NamedVar { get; set; }
 	}
 
@@ -99,10 +115,37 @@ namespace HutongGames.PlayMaker
 		// Find* give null for an unknown name; Get* give a new unlisted variable instead.
 		public FsmBool FindFsmBool(string name) { return BoolVariables.Find(v => v.Name == name); }
 		public FsmInt FindFsmInt(string name) { return IntVariables.Find(v => v.Name == name); }
+		public FsmFloat FindFsmFloat(string name) { return FloatVariables.Find(v => v.Name == name); }
+		public FsmString FindFsmString(string name) { return StringVariables.Find(v => v.Name == name); }
+		public FsmObject FindFsmObject(string name) { return ObjectVariables.Find(v => v.Name == name); }
 		public FsmBool GetFsmBool(string name) { return FindFsmBool(name) ?? new FsmBool(name); }
-		public FsmObject GetFsmObject(string name)
+		public FsmInt GetFsmInt(string name) { return FindFsmInt(name) ?? new FsmInt(name); }
+		public FsmFloat GetFsmFloat(string name) { return FindFsmFloat(name) ?? new FsmFloat(name); }
+		public FsmString GetFsmString(string name) { return FindFsmString(name) ?? new FsmString(name); }
+		public FsmObject GetFsmObject(string name) { return FindFsmObject(name) ?? new FsmObject(name); }
+
+		// Host API: declare a variable with its starting value.
+		public FsmBool AddBool(string name, bool value) { return Add(BoolVariables, new FsmBool(name) { Value = value }); }
+		public FsmInt AddInt(string name, int value) { return Add(IntVariables, new FsmInt(name) { Value = value }); }
+		public FsmFloat AddFloat(string name, float value) { return Add(FloatVariables, new FsmFloat(name) { Value = value }); }
+		public FsmString AddString(string name, string value) { return Add(StringVariables, new FsmString(name) { Value = value }); }
+		public FsmObject AddObject(string name, UnityEngine.Object value) { return Add(ObjectVariables, new FsmObject(name) { Value = value }); }
+
+		static T Add<T>(List<T> list, T variable) where T : NamedVariable
 		{
-			return ObjectVariables.Find(v => v.Name == name) ?? new FsmObject(name);
+			list.RemoveAll(v => v.Name == variable.Name);
+			list.Add(variable);
+			return variable;
+		}
+
+		internal NamedVariable Find(string name, Type type)
+		{
+			if (type == typeof(FsmBool)) return FindFsmBool(name);
+			if (type == typeof(FsmInt)) return FindFsmInt(name);
+			if (type == typeof(FsmFloat)) return FindFsmFloat(name);
+			if (type == typeof(FsmString)) return FindFsmString(name);
+			if (type == typeof(FsmObject)) return FindFsmObject(name);
+			return null;
 		}
 	}
 }
