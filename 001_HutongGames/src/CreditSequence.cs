@@ -45,7 +45,7 @@ public class CreditSequence : MonoBehaviour
 	public void RollCredits()
 	{
 		// Any language code other than "ZH" falls back to the English images.
-		creditImages = ((GameController.localisationData.currentLanguageCode == "ZH") ? creditImagesZH : creditImagesEN);
+		creditImages = ((GameController.localisationData.GetCurrentLanguageCode() == "ZH") ? creditImagesZH : creditImagesEN);
 		// Both animation loops start only once the fade has finished, so nothing animates during
 		// the fade.
 		GameController.Instance.CameraFader.OnEventFadedToClear = delegate

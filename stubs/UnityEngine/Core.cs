@@ -88,7 +88,10 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(type);
+			Cloner.FillSerialisedDefaults(c);
 			c.gameObjectRef = this;
 			components.Add(c);
 			Lifecycle.Refresh(c);

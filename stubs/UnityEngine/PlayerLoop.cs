@@ -394,6 +394,26 @@ namespace UnityEngine
 			return go;
 		}
 
+		// As the engine's serialiser leaves them: no serialised string, array, list or serialisable class field of a script is null.
+		internal static void FillSerialisedDefaults(object obj, int depth = 0)
+		{
+			if (depth > 7) return;
+			for (var t = obj.GetType(); t != null && !IsEngineType(t); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!IsSerialised(f) || f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+					var ft = f.FieldType;
+					object value = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : NewInstance(ft);
+					if (!ft.IsArray && ft != typeof(string) && !(value is IList)) FillSerialisedDefaults(value, depth + 1);
+					f.SetValue(obj, value);
+				}
+		}
+
+		static object NewInstance(Type t)
+		{
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : FormatterServices.GetUninitializedObject(t);
+		}
+
 		static bool IsEngineType(Type t)
 		{
 			var asm = t.Assembly;
@@ -452,8 +472,7 @@ namespace UnityEngine
 				return list;
 			}
 			if (!all && !IsEngineType(t) && !t.IsSerializable) return null;
-			object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(t, true) : FormatterServices.GetUninitializedObject(t);
+			object copy = NewInstance(t);
 			if (!t.IsValueType) map[v] = copy;
 			CopyFields(v, copy, map, all);
 			return copy;
