@@ -987,8 +987,9 @@ namespace Syvebex.Common
 			threadFlags = Result.None;
 			busy = false;
 			
-			// Icons are decoded here because Texture2D is created on the main thread.
-			if (result.Is(Result.Metadata, Result.Success))
+			// Icons are decoded here, after the initial metadata load, because Texture2D is created
+			// on the main thread.
+			if (result == (Result.Metadata | Result.Success))
 				try { DecodeAllIcons(); }
 				catch {
 					metadata = null;
