@@ -12,27 +12,17 @@ using Object = UnityEngine.Object;
 [Collection(EngineStatics.Name)]
 public class PlayerLoopJobTests : IDisposable
 {
-	readonly HashSet<GameObject> before;
-
 	public PlayerLoopJobTests()
 	{
 		PlayerLoop.deltaTime = 1f / 60f;
-		before = new HashSet<GameObject>(SceneObjects());
+		GameScene.Stop();
 	}
 
-	// Every object the test made joined the scene, pooled copies and sounds too: destroy those still there.
+	// Every object the test made joined the scene, pooled copies and sounds too: an empty scene takes them away.
 	public void Dispose()
 	{
 		PlayerLoop.deltaTime = 1f / 60f;
-		foreach (var go in SceneObjects().Where(go => !before.Contains(go) && go != null && go.transform.parent == null))
-			Object.DestroyImmediate(go);
-	}
-
-	static List<GameObject> SceneObjects()
-	{
-		var scene = typeof(GameObject).Assembly.GetType("UnityEngine.Scene");
-		var all = (IEnumerable)scene.GetField("all", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-		return all.Cast<GameObject>().ToList();
+		GameScene.Stop();
 	}
 
 	static ParticleSystem FxPrefab(string name, float duration, bool loop)

@@ -517,6 +517,7 @@ public class LevelController : MonoBehaviour
             if (voClip.delay > 0)
             {
                 voClip.delay -= Time.deltaTime;
+                if (voClip.delay <= 0) VOClipPlay(voClip);
             }
             else if (!voSource.isPlaying)
             {
@@ -558,6 +559,7 @@ public class LevelController : MonoBehaviour
             if (anClip.delay > 0)
             {
                 anClip.delay -= Time.deltaTime;
+                if (anClip.delay <= 0) _ANClipPlay(anClip);
             }
             else if (!_ANIsClipPlaying(anClip))
             {

@@ -22,7 +22,7 @@ public class Rotate : MonoBehaviour {
 		if(GetComponent<Rigidbody>() && enabled == false)
 		{
 			GetComponent<Rigidbody>().isKinematic = false;
-			GetComponent<Rigidbody>().angularVelocity = transform.localRotation * rotation;
+			GetComponent<Rigidbody>().angularVelocity = transform.localRotation * rotation * Mathf.Deg2Rad;
 		}
 	}
 }

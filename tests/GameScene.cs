@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// Starts the example's scene for a test: progress in a fresh folder (or a given one), then the frames until the
+// main menu is up. Commands are the example's own. Stop loads an empty scene, so no scene object outlives its test.
+static class GameScene
+{
+	static bool registered;
+
+	public static string Start(string progressFolder = null)
+	{
+		progressFolder = progressFolder ?? Path.Combine(Path.GetTempPath(), "scene-tests-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = progressFolder;
+		Register();
+		Application.isPlaying = true;
+		Application.LoadLevel(0);
+		Run("wait 3");
+		return progressFolder;
+	}
+
+	public static void Stop()
+	{
+		Register();
+		Application.LoadLevel("Empty");
+	}
+
+	static void Register()
+	{
+		if (registered) return;
+		registered = true;
+		Scenes.Register();
+		SceneRegistry.Register("Empty", () => {});
+	}
+
+	public static void Run(params string[] commands)
+	{
+		foreach (var c in commands) Commands.Run(c);
+	}
+}
