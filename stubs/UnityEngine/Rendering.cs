@@ -43,7 +43,6 @@ namespace UnityEngine
 		public void SetVector(string name, Vector4 value) { vectors[name] = value; }
 		public Vector4 GetVector(string name) { Vector4 v; return vectors.TryGetValue(name, out v) ? v : Vector4.zero; }
 		public void SetMatrix(string name, Matrix4x4 value) { matrices[name] = value; }
-		public Matrix4x4 GetMatrix(string name) { Matrix4x4 m; return matrices.TryGetValue(name, out m) ? m : Matrix4x4.identity; }
 		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
 		public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
 		public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
