@@ -38,4 +38,16 @@ static class GameScene
 	{
 		foreach (var c in commands) Commands.Run(c);
 	}
+
+	// Gaze at a pose ("PITCH YAW") and tap Grab.
+	public static void Tap(string pose)
+	{
+		Run("head " + pose, "frames 2", "press Grab", "frames 2", "release Grab", "frames 2");
+	}
+
+	// The FSM's active state, "-" while it is off.
+	public static string State(PlayMakerFSM fsm)
+	{
+		return fsm.enabled && fsm.Fsm.ActiveState != null ? fsm.Fsm.ActiveState.Name : "-";
+	}
 }

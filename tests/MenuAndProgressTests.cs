@@ -19,14 +19,7 @@ public class MenuAndProgressTests : System.IDisposable
 	static FsmBool SubtitlesOn { get { return PlayMakerGlobals.Instance.Variables.FindFsmBool("SubtitlesOn"); } }
 
 	static Transform Menu(string path) { return Game.MenuTitleSequence.transform.Find(path); }
-	static string State(PlayMakerFSM fsm) { return fsm.enabled && fsm.Fsm.ActiveState != null ? fsm.Fsm.ActiveState.Name : "-"; }
 	static float Alpha(Component c) { return c.GetComponent<Renderer>().material.color.a; }
-
-	// Gaze at a button and tap it with Grab.
-	static void Tap(string pitch, string yaw)
-	{
-		GameScene.Run("head " + pitch + " " + yaw, "frames 2", "press Grab", "frames 2", "release Grab", "frames 2");
-	}
 
 	static void English()
 	{
@@ -52,7 +45,7 @@ public class MenuAndProgressTests : System.IDisposable
 		Assert.True(gc.Attainment.IsLoaded);
 		Assert.Same(gc.Globals.GetComponent<GlobalControllers>(), PlayMakerGlobals.Instance.Variables.GetFsmObject("GlobalController").Value);
 		Assert.False(PlayMakerGlobals.Instance.Variables.GetFsmBool("WatchedIntro").Value);
-		Assert.Equal("Menu", State(TitleFsm));
+		Assert.Equal("Menu", GameScene.State(TitleFsm));
 		Assert.True(Menu("MainMenu").gameObject.activeInHierarchy);
 
 		var kept = GameObject.Find("Floor");
@@ -88,12 +81,12 @@ public class MenuAndProgressTests : System.IDisposable
 		GameScene.Run("head 30 0", "frames 2");
 		Assert.Equal(newGame.colorOnActive, newGame.GetComponent<Renderer>().material.color);
 
-		Tap("-7.13", "0");
-		Assert.Equal("NewGame", State(TitleFsm));
+		GameScene.Tap("-7.13 0");
+		Assert.Equal("NewGame", GameScene.State(TitleFsm));
 		GameScene.Run("wait 1");
 		Assert.True(Game.LevelRoot.activeSelf);
 		Assert.Equal(0, Game.PuzzleIndex);
-		Assert.Equal("Play", State(Game.LevelFSM));
+		Assert.Equal("Play", GameScene.State(Game.LevelFSM));
 	}
 
 	// J2: with progress, New Game asks first; No goes back, Yes starts afresh and clears the progress.
@@ -103,18 +96,18 @@ public class MenuAndProgressTests : System.IDisposable
 		var folder = GameScene.Start();
 		Game.Attainment.Save();
 		GameScene.Start(folder);
-		Tap("-7.13", "0");
-		Assert.Equal("Warning", State(TitleFsm));
+		GameScene.Tap("-7.13 0");
+		Assert.Equal("Warning", GameScene.State(TitleFsm));
 		Assert.True(Menu("NewGameWarning").gameObject.activeSelf);
 		Assert.False(Game.LevelRoot.activeSelf);
-		Tap("0", "14.04");
-		Assert.Equal("Menu", State(TitleFsm));
+		GameScene.Tap("0 14.04");
+		Assert.Equal("Menu", GameScene.State(TitleFsm));
 		Assert.False(Game.Attainment.IsFirstPlaythrough);
 
-		Tap("-7.13", "0");
-		Tap("0", "-14.04");
+		GameScene.Tap("-7.13 0");
+		GameScene.Tap("0 -14.04");
 		GameScene.Run("wait 1");
-		Assert.Equal("Play", State(Game.LevelFSM));
+		Assert.Equal("Play", GameScene.State(Game.LevelFSM));
 		Assert.True(Game.Attainment.IsFirstPlaythrough);
 		Assert.Equal(0, Game.Attainment.NumPuzzlesUnlocked);
 	}
@@ -136,7 +129,7 @@ public class MenuAndProgressTests : System.IDisposable
 
 		toggle.buttonsToEnableOnClick = new[] { resume };
 		toggle.buttonsToDisableOnClick = new[] { newGame };
-		Tap("14.04", "0");
+		GameScene.Tap("14.04 0");
 		Assert.Equal("Subtitles: Off", toggle.textMesh.text);
 		Assert.False(SubtitlesOn.Value);
 		Assert.True(resume.gameObject.activeSelf);
@@ -145,14 +138,14 @@ public class MenuAndProgressTests : System.IDisposable
 		GameScene.Run("wait 0.4");
 		Assert.Equal(1f, Alpha(resume));
 		Assert.False(newGame.gameObject.activeSelf);
-		Tap("14.04", "0");
+		GameScene.Tap("14.04 0");
 		Assert.Equal("Subtitles: On", toggle.textMesh.text);
 		Assert.True(SubtitlesOn.Value);
 
 		toggle.GetComponent<EventReceiverEnableDisable>().SendEventReceiveDisable();
 		Assert.Equal(toggle.colorOnInactive, toggle.GetComponent<Renderer>().material.color);
 		toggle.buttonsToDisableOnClick = new[] { resume };
-		Tap("14.04", "0");
+		GameScene.Tap("14.04 0");
 		Assert.Equal("Subtitles: On", toggle.textMesh.text);
 		Assert.Equal(1f, Alpha(resume));
 
@@ -200,8 +193,8 @@ public class MenuAndProgressTests : System.IDisposable
 		var folder = GameScene.Start();
 		Attainment.UnlockAllPuzzles();
 		GameScene.Start(folder);
-		Tap("0", "0");
-		Assert.Equal("ChapterSelect", State(TitleFsm));
+		GameScene.Tap("0 0");
+		Assert.Equal("ChapterSelect", GameScene.State(TitleFsm));
 		var chapters = Menu("ChapterSelect");
 		var cards = Enumerable.Range(0, chapters.childCount).Select(i => chapters.GetChild(i)).Where(t => t.Find("Image") != null).ToList();
 		Assert.Equal(LevelController.GetPuzzleCount() - 2, cards.Count);
@@ -209,19 +202,19 @@ public class MenuAndProgressTests : System.IDisposable
 		Assert.Equal("2:1\nSwitches", cards[5].GetComponentInChildren<TextMesh>().text);
 
 		try {
-			Tap("7.13", "16.7");
+			GameScene.Tap("7.13 16.7");
 			GameScene.Run("axis " + Stick + " 1", "frames 1", "axis " + Stick + " 0");
-			Tap("7.13", "-16.7");
+			GameScene.Tap("7.13 -16.7");
 		} finally {
 			Input.SetAxis(Stick, 0f);
 		}
 		GameScene.Run("wait 5");
 		Assert.InRange(cards[1].localPosition.x, -0.5f, 0.5f);
 		Assert.True(cards[0].localPosition.x < -1.5f);
-		Tap("-7.13", "0");
+		GameScene.Tap("-7.13 0");
 		GameScene.Run("wait 1");
 		Assert.Equal(1, Game.PuzzleIndex);
-		Assert.Equal("Play", State(Game.LevelFSM));
+		Assert.Equal("Play", GameScene.State(Game.LevelFSM));
 	}
 
 	// J5: completing the first puzzle is kept for the next run: Continue and Puzzle Select show, and Continue
@@ -230,10 +223,10 @@ public class MenuAndProgressTests : System.IDisposable
 	public void J5_ProgressKeptAcrossRuns()
 	{
 		var folder = GameScene.Start();
-		Tap("-7.13", "0");
+		GameScene.Tap("-7.13 0");
 		GameScene.Run("wait 1", "head 11.63 -30.96", "frames 5", "press Grab", "frames 10", "release Grab",
 			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
-		Assert.Equal("Complete", State(Game.LevelFSM));
+		Assert.Equal("Complete", GameScene.State(Game.LevelFSM));
 
 		GameScene.Start(folder);
 		var progress = Game.Attainment;
@@ -241,10 +234,10 @@ public class MenuAndProgressTests : System.IDisposable
 		Assert.Equal(1, progress.CurrentPuzzleIndex);
 		Assert.Equal(1, progress.NumPuzzlesUnlocked);
 		Assert.True(Menu("MainMenu/Continue").gameObject.activeSelf);
-		Tap("-14.04", "0");
+		GameScene.Tap("-14.04 0");
 		GameScene.Run("wait 1");
 		Assert.Equal(1, Game.PuzzleIndex);
-		Assert.Equal("Play", State(Game.LevelFSM));
+		Assert.Equal("Play", GameScene.State(Game.LevelFSM));
 	}
 
 	// Attainment: the next puzzle is saved, wrapping to the first after the last and held to the last three
@@ -306,7 +299,7 @@ public class MenuAndProgressTests : System.IDisposable
 			GameScene.Run("frames 1");
 			Assert.Same(fonts[0], newGame.font);
 
-			Tap("7.13", "0");
+			GameScene.Tap("7.13 0");
 			Assert.Equal("中文", language.text);
 			Assert.Equal("新游戏", newGame.text);
 			Assert.Equal("字幕：开", Menu("MainMenu/Subtitles").GetComponent<TextMesh>().text);
@@ -326,7 +319,7 @@ public class MenuAndProgressTests : System.IDisposable
 			GameScene.Run("wait 2.2");
 			Assert.Equal("Credits_ZH_1", Game.MenuCredits.imageRenderer.material.mainTexture.name);
 
-			Tap("7.13", "0");
+			GameScene.Tap("7.13 0");
 			Assert.Equal("English", language.text);
 			Assert.Equal("New Game", newGame.text);
 			Assert.Equal("Starting a new game\nerases your progress.\nAre you sure?", warningText.text);
@@ -350,7 +343,7 @@ public class MenuAndProgressTests : System.IDisposable
 		adjust._characterSize = 0.06f;
 		adjust._anchor = TextAnchor.UpperLeft;
 		adjust._position = new Vector3(0f, 2f, 3f);
-		fsm.AddTransition(State(fsm), "Adjust", "Adjust");
+		fsm.AddTransition(GameScene.State(fsm), "Adjust", "Adjust");
 		fsm.SendEvent("Adjust");
 		Assert.Equal(0.06f * 0.667f, subtitles.textMesh.characterSize, 5);
 		Assert.Equal(TextAnchor.UpperLeft, subtitles.textMesh.anchor);

@@ -21,10 +21,7 @@ public class PuzzleFlowTests : IDisposable
 
 	static PlayMakerFSM Fsm(string name) { return GameObject.Find(name).GetComponent<PlayMakerFSM>(); }
 
-	static string State(PlayMakerFSM f) { return f.enabled && f.Fsm.ActiveState != null ? f.Fsm.ActiveState.Name : "-"; }
 
-	// Gaze at a pose and tap Grab.
-	static void Tap(string pose) { GameScene.Run("head " + pose, "frames 2", "press Grab", "frames 2", "release Grab", "frames 2"); }
 
 	static void PressPause() { GameScene.Run("press key JoystickButton7", "frames 2", "release key JoystickButton7", "frames 2"); }
 
@@ -32,7 +29,7 @@ public class PuzzleFlowTests : IDisposable
 	static void NewGame()
 	{
 		GameScene.Start();
-		Tap("-7.13 0");
+		GameScene.Tap("-7.13 0");
 		GameScene.Run("wait 1");
 	}
 
@@ -93,8 +90,8 @@ public class PuzzleFlowTests : IDisposable
 		var p2 = Fsm("P2_FSM");
 		p2.SendEvent("SwitchOn");
 		GC.LevelRoot.transform.Find("P2").GetComponent<ShapeTargetsComplete>().PuzzleComplete();
-		Until(() => State(p2) == "Credits", 12f);
-		Assert.Equal("Credits", State(p2));
+		Until(() => GameScene.State(p2) == "Credits", 12f);
+		Assert.Equal("Credits", GameScene.State(p2));
 	}
 
 	// J3: New Game loads the level and starts puzzle 1; the cube in its slot completes it and saves progress; looking
@@ -105,42 +102,42 @@ public class PuzzleFlowTests : IDisposable
 		var folder = GameScene.Start();
 		var p1 = Fsm("P1_FSM");
 		var lookAhead = GC.LevelRoot.transform.Find("P1/P1_LookAhead").gameObject;
-		Tap("-7.13 0");
+		GameScene.Tap("-7.13 0");
 		GameScene.Run("wait 1");
 		Assert.True(GC.LevelRoot.activeSelf);
 		Assert.False(GC.MenuRoom.activeSelf);
 		Assert.Equal(0, GC.PuzzleIndex);
-		Assert.Equal("Play", State(p1));
+		Assert.Equal("Play", GameScene.State(p1));
 		Assert.False(Fsm("P2_FSM").enabled);
 		Assert.False(lookAhead.activeSelf);
 
 		GameScene.Run("head 11.63 -30.96", "frames 5", "press Grab", "frames 10", "release Grab", "frames 2",
 			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
-		Assert.Equal("Complete", State(p1));
+		Assert.Equal("Complete", GameScene.State(p1));
 		Assert.Equal(1, GC.Attainment.CurrentPuzzleIndex);
 		GameScene.Run("wait 2");
-		Assert.Equal("Next", State(p1));
+		Assert.Equal("Next", GameScene.State(p1));
 		Assert.True(lookAhead.activeSelf);
 		Assert.True(GC.LevelController.IsPuzzleInSequence);
 
 		GameScene.Run("head 0 0", "frames 30");
 		Assert.Equal(1, GC.PuzzleIndex);
 		Assert.False(p1.enabled);
-		Assert.Equal("Play", State(Fsm("P2_FSM")));
+		Assert.Equal("Play", GameScene.State(Fsm("P2_FSM")));
 		Assert.False(lookAhead.activeSelf);
 
 		GameScene.Start(folder);
-		Tap("-14.04 0");
+		GameScene.Tap("-14.04 0");
 		GameScene.Run("wait 1");
 		var p2 = Fsm("P2_FSM");
 		Assert.Equal(1, GC.PuzzleIndex);
-		Assert.Equal("Play", State(p2));
+		Assert.Equal("Play", GameScene.State(p2));
 
 		p2.SendEvent("SwitchOn");
 		GC.LevelRoot.transform.Find("P2").GetComponent<ShapeTargetsComplete>().PuzzleComplete();
-		Assert.Equal("Complete", State(p2));
-		Until(() => State(p2) != "Complete", 6f);
-		Assert.Equal("ChapterComplete", State(p2));
+		Assert.Equal("Complete", GameScene.State(p2));
+		Until(() => GameScene.State(p2) != "Complete", 6f);
+		Assert.Equal("ChapterComplete", GameScene.State(p2));
 		Assert.True(GC.SequenceChapterComplete.activeSelf);
 	}
 
@@ -153,16 +150,16 @@ public class PuzzleFlowTests : IDisposable
 		var p2 = Fsm("P2_FSM");
 		GC.PuzzleIndex = 1;
 		p2.SendEvent("SwitchOn");
-		Assert.Equal("Spawn", State(p2));
+		Assert.Equal("Spawn", GameScene.State(p2));
 
 		var log = Captured(() => { GC.PuzzleIndex++; GC.PuzzleIndex = -1; });
 		Assert.Equal(2, log.Split(new[] { "Attempting to index puzzle that does not exist!" }, StringSplitOptions.None).Length - 1);
 		Assert.Equal(1, GC.PuzzleIndex);
 		Assert.False(p1.enabled);
-		Assert.Equal("Spawn", State(p2));
+		Assert.Equal("Spawn", GameScene.State(p2));
 
 		GC.PuzzleIndex = 1;
-		Assert.Equal("Play", State(p2));
+		Assert.Equal("Play", GameScene.State(p2));
 	}
 
 	// Actions for puzzles reached out of sequence act only then: after New Game, not once a transition led there.
@@ -203,7 +200,7 @@ public class PuzzleFlowTests : IDisposable
 		p1.FsmVariables.GetFsmObject("VOFSM").Value = vo;
 		p1.AddState("Heard");
 		p1.AddTransition("Play", "ClipComplete", "Heard");
-		Tap("-7.13 0");
+		GameScene.Tap("-7.13 0");
 		GameScene.Run("wait 1");
 
 		Assert.True(GC.VOSource.isPlaying);
@@ -214,11 +211,11 @@ public class PuzzleFlowTests : IDisposable
 		Assert.StartsWith(shown, squeeze(GameController.localisationData.GetLocalisedText("vo_p1a_01")));
 
 		GameScene.Run("wait 1.5");
-		Assert.Equal("Play", State(p1));
-		Assert.Equal("Idle", State(vo));
+		Assert.Equal("Play", GameScene.State(p1));
+		Assert.Equal("Idle", GameScene.State(vo));
 		GameScene.Run("wait 1");
-		Assert.Equal("Heard", State(p1));
-		Assert.Equal("Heard", State(vo));
+		Assert.Equal("Heard", GameScene.State(p1));
+		Assert.Equal("Heard", GameScene.State(vo));
 	}
 
 	// A don't-queue clip plays only into an empty layer and never reports; layers share one source, so another layer's
@@ -302,11 +299,11 @@ public class PuzzleFlowTests : IDisposable
 		stopper.AddAction<StopVOClip>("Stop");
 		waiter.SendEvent("Go");
 		GameScene.Run("frames 10");
-		Assert.Equal("Wait", State(waiter));
+		Assert.Equal("Wait", GameScene.State(waiter));
 		stopper.SendEvent("Go");
 		Assert.False(GC.VOSource.isPlaying);
 		GameScene.Run("frames 1");
-		Assert.Equal("Done", State(waiter));
+		Assert.Equal("Done", GameScene.State(waiter));
 	}
 
 	// J9: the switch's tap queues its clip on the level root's track; the clip's event sends SwitchOn to the puzzle,
@@ -319,16 +316,16 @@ public class PuzzleFlowTests : IDisposable
 		var p2 = Fsm("P2_FSM");
 		var sw = GameObject.Find("P2_Switch").GetComponent<EventSendAnimator>();
 		var anim = GC.LevelRootAnimation;
-		Tap("7.13 -90");
+		GameScene.Tap("7.13 -90");
 		var state = anim["AN_P2_Switch"];
 		Assert.True(state != null && state.enabled);
 		Assert.Equal("P2_Switch".GetHashCode(), state.layer);
 		Assert.Equal(1f, state.speed);
 		Assert.False(sw.CanToggle);
-		Assert.Equal("Play", State(p2));
+		Assert.Equal("Play", GameScene.State(p2));
 
 		GameScene.Run("wait 0.6");
-		Assert.Equal("Spawn", State(p2));
+		Assert.Equal("Spawn", GameScene.State(p2));
 		Assert.Contains(Object.FindObjectsOfType<TKInterativeObject>(), t => t.name.StartsWith("P2_Sphere"));
 		Assert.Null(anim["AN_P2_Switch"]);
 		Assert.True(sw.CanToggle);
@@ -353,9 +350,9 @@ public class PuzzleFlowTests : IDisposable
 		var anim = GC.LevelRootAnimation;
 		Assert.Equal(1f, anim["AN_Test_PoseA"].normalizedTime);
 		Assert.Equal(0f, anim["AN_Test_PoseB"].normalizedTime);
-		Assert.Equal("Pose", State(f));
+		Assert.Equal("Pose", GameScene.State(f));
 		GameScene.Run("frames 2");
-		Assert.Equal("Posed", State(f));
+		Assert.Equal("Posed", GameScene.State(f));
 	}
 
 	// A Loop clip replays until a clip is queued behind it; a reversed clip runs from its end to its start.
@@ -482,14 +479,14 @@ public class PuzzleFlowTests : IDisposable
 		f.SendEvent("Go");
 		Assert.True(GC.BlackoutQuad.IsPlaying("AN_Blackout"));
 		Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("FX_TK_PowerUnlock") && p.isPlaying && p.transform.position.magnitude < 1e-4f);
-		Assert.Equal("Door", State(f));
+		Assert.Equal("Door", GameScene.State(f));
 		Assert.Equal(-1f, animator.speed);
 		Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Open"));
 		Assert.Equal(1f, animator.GetCurrentAnimatorStateInfo(0).normalizedTime);
 		GameScene.Run("wait 0.5");
-		Assert.Equal("Door", State(f));
+		Assert.Equal("Door", GameScene.State(f));
 		GameScene.Run("wait 0.7");
-		Assert.Equal("Done", State(f));
+		Assert.Equal("Done", GameScene.State(f));
 	}
 
 	// J14: the pause key fades out, freezes and detaches sounds, freezes level clips, hides the level and shows the pause
@@ -524,7 +521,7 @@ public class PuzzleFlowTests : IDisposable
 		Assert.True(src.isPlaying);
 		Assert.False(through);
 
-		Tap("0 0");
+		GameScene.Tap("0 0");
 		GameScene.Run("wait 0.5");
 		Assert.False(GC.paused);
 		Assert.False(GC.PlayerController.pauseMenuShown);
@@ -626,10 +623,10 @@ public class PuzzleFlowTests : IDisposable
 		var sheet = GC.CameraFader.GetComponent<Renderer>();
 		f.SendEvent("Go");
 		GameScene.Run("wait 0.3");
-		Assert.Equal("Fade", State(f));
+		Assert.Equal("Fade", GameScene.State(f));
 		Assert.InRange(sheet.material.color.a, 0.2f, 0.95f);
 		GameScene.Run("wait 0.3");
-		Assert.Equal("Dark", State(f));
+		Assert.Equal("Dark", GameScene.State(f));
 		GameScene.Run("wait 0.5");
 		Assert.True(sheet.enabled);
 		GameScene.Run("wait 0.6");

@@ -53,7 +53,6 @@ public class ScreenPhysicsInputTests : IDisposable
 		return fsm;
 	}
 
-	static string State(PlayMakerFSM fsm) { return fsm.Fsm.ActiveState.Name; }
 
 	static void Near(Vector3 expected, Vector3 actual)
 	{
@@ -89,10 +88,10 @@ public class ScreenPhysicsInputTests : IDisposable
 		fsm.AddTransition("Dark", "Tapped", "Clear");
 
 		PlayerLoop.Frames(20);
-		Assert.Equal("Fade", State(fsm));
+		Assert.Equal("Fade", GameScene.State(fsm));
 		Assert.InRange(fade.sharedMaterial.color.a, 0.5f, 0.8f);
 		PlayerLoop.Frames(12);
-		Assert.Equal("Dark", State(fsm));
+		Assert.Equal("Dark", GameScene.State(fsm));
 		Assert.Equal(0, oldHandler);
 		PlayerLoop.Frames(20);
 		Assert.True(tutorial.enabled);
@@ -547,11 +546,11 @@ public class ScreenPhysicsInputTests : IDisposable
 		fsm.AddTransition("Check", "No", "Miss");
 		fsm.AddTransition("Miss", "Again", "Check");
 		PlayerLoop.Frame();
-		Assert.Equal("Miss", State(fsm));
+		Assert.Equal("Miss", GameScene.State(fsm));
 		Assert.False(check.store.Value);
 		check.collisionDetector = onFloor;
 		fsm.SendEvent("Again");
-		Assert.Equal("Hit", State(fsm));
+		Assert.Equal("Hit", GameScene.State(fsm));
 		Assert.True(check.store.Value);
 	}
 
@@ -617,11 +616,11 @@ public class ScreenPhysicsInputTests : IDisposable
 		fsm.AddTransition("Pressed", "Again", "Wait");
 
 		GameScene.Run("press mouse 0", "frames 2", "release mouse 0");
-		Assert.Equal("Pressed", State(fsm));
+		Assert.Equal("Pressed", GameScene.State(fsm));
 		Assert.False(action.storeResult.Value);
 		fsm.SendEvent("Again");
 		GameScene.Run("press Grab", "frames 2", "release Grab");
-		Assert.Equal("Pressed", State(fsm));
+		Assert.Equal("Pressed", GameScene.State(fsm));
 		Assert.True(action.storeResult.Value);
 	}
 
@@ -670,7 +669,7 @@ public class ScreenPhysicsInputTests : IDisposable
 		PlayerLoop.Frame();
 
 		Assert.Same(GameController.TutorialDisplay, found.Value);
-		Assert.Equal("Show", State(fsm));
+		Assert.Equal("Show", GameScene.State(fsm));
 		Assert.True(container.activeSelf && button.activeSelf);
 		fsm.SendEvent("Done");
 		Assert.False(container.activeSelf || button.activeSelf);
@@ -740,7 +739,7 @@ public class ScreenPhysicsInputTests : IDisposable
 			PlayerLoop.Frame();
 
 			Assert.Equal(demo, action.store.Value);
-			Assert.Equal(demo ? "Demo" : "Full", State(fsm));
+			Assert.Equal(demo ? "Demo" : "Full", GameScene.State(fsm));
 			Assert.Equal(!demo, shop.activeSelf);
 		}
 	}

@@ -103,14 +103,13 @@ public class TelekinesisTests : IDisposable
 	static string IsHeld(GameObject go)
 	{
 		var yes = FsmEvent.GetFsmEvent("Yes");
-		var byObject = State(RunAction<IsObjectTKd>(a => { a.gameObject = Owner(go); a.trueEvent = yes; }));
-		Assert.Equal(byObject, State(RunAction<IsObjectWithNameTKd>(a => { a.name = go.name; a.trueEvent = yes; })));
+		var byObject = GameScene.State(RunAction<IsObjectTKd>(a => { a.gameObject = Owner(go); a.trueEvent = yes; }));
+		Assert.Equal(byObject, GameScene.State(RunAction<IsObjectWithNameTKd>(a => { a.name = go.name; a.trueEvent = yes; })));
 		return byObject;
 	}
 
 	static FsmBool None() { return new FsmBool { UseVariable = true }; }
 
-	static string State(PlayMakerFSM fsm) { return fsm.Fsm.ActiveState.Name; }
 
 	static Color LightColour(string slot) { return Find(slot).transform.Find("Light").GetComponent<Renderer>().material.color; }
 
@@ -386,7 +385,7 @@ public class TelekinesisTests : IDisposable
 		Assert.True(slot.IsColliderDetected(cube.GetComponent<Collider>()));
 		Assert.Equal(slot.colorAccepted, LightColour("P1_CubeSlot"));
 		Assert.Contains("Accepted", Sounds(slotObject));
-		Assert.Equal("Complete", State(GameController.Instance.LevelFSM));
+		Assert.Equal("Complete", GameScene.State(GameController.Instance.LevelFSM));
 		Assert.False(cube.GetComponent<TKInterativeObject>().TKAllowed);
 	}
 
@@ -618,15 +617,15 @@ public class TelekinesisTests : IDisposable
 		Run("wait 1");
 		var reverse = RunAction<ReverseSwitchAnimationIfNeeded>(a => a.switchRef = sw);
 		Run("frames 2");
-		Assert.Equal("Run", State(reverse));
+		Assert.Equal("Run", GameScene.State(reverse));
 		Run("wait 1");
-		Assert.Equal("Done", State(reverse));
+		Assert.Equal("Done", GameScene.State(reverse));
 
 		Tap();
 		Assert.False(sw.switchAnim.toggle);
 		Assert.Contains("Toggle1", Sounds(switchObject));
 		Run("wait 1");
-		Assert.Equal("Done", State(RunAction<ReverseSwitchAnimationIfNeeded>(a => a.switchRef = sw)));
+		Assert.Equal("Done", GameScene.State(RunAction<ReverseSwitchAnimationIfNeeded>(a => a.switchRef = sw)));
 	}
 
 	// J13: a key-pose receiver tweens its object to the target pose on a tap and back on the next.
@@ -683,10 +682,10 @@ public class TelekinesisTests : IDisposable
 			a.setRigidbodiesAsKinematicOnAnimate = true;
 		});
 		Run("frames 2");
-		Assert.Equal("Run", State(action));
+		Assert.Equal("Run", GameScene.State(action));
 		Assert.True(cube.isKinematic);
 		Run("wait 1");
-		Assert.Equal("Done", State(action));
+		Assert.Equal("Done", GameScene.State(action));
 		Assert.False(cube.isKinematic);
 		Near(Vector3.zero, p1.transform.localPosition, 1e-3f);
 	}
