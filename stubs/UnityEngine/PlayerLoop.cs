@@ -256,11 +256,6 @@ namespace UnityEngine
 			}
 			if (comp == null) obj.destroyed = true;
 		}
-
-		internal static void Clear()
-		{
-			invokes.Clear(); destroys.Clear(); pendingStarts.Clear();
-		}
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -297,8 +292,6 @@ namespace UnityEngine
 		{
 			foreach (var c in running.Where(c => c.owner == (object)owner).ToList()) c.Stop();
 		}
-
-		internal static void StopAll() { foreach (var c in running.ToList()) c.Stop(); }
 
 		bool Ready(Phase now)
 		{
