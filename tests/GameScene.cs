@@ -45,6 +45,13 @@ static class GameScene
 		Run("head " + pose, "frames 2", "press Grab", "frames 2", "release Grab", "frames 2");
 	}
 
+	// Puzzle 1: lift the cube with Grab, turn to its slot and drop it there with a second Grab.
+	public static void CubeIntoSlot()
+	{
+		Run("head 11.63 -30.96", "frames 5", "press Grab", "frames 10", "release Grab", "frames 2",
+			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
+	}
+
 	// The FSM's active state, "-" while it is off.
 	public static string State(PlayMakerFSM fsm)
 	{

@@ -224,8 +224,8 @@ public class MenuAndProgressTests : System.IDisposable
 	{
 		var folder = GameScene.Start();
 		GameScene.Tap("-7.13 0");
-		GameScene.Run("wait 1", "head 11.63 -30.96", "frames 5", "press Grab", "frames 10", "release Grab",
-			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
+		GameScene.Run("wait 1");
+		GameScene.CubeIntoSlot();
 		Assert.Equal("Complete", GameScene.State(Game.LevelFSM));
 
 		GameScene.Start(folder);

@@ -111,8 +111,7 @@ public class PuzzleFlowTests : IDisposable
 		Assert.False(Fsm("P2_FSM").enabled);
 		Assert.False(lookAhead.activeSelf);
 
-		GameScene.Run("head 11.63 -30.96", "frames 5", "press Grab", "frames 10", "release Grab", "frames 2",
-			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
+		GameScene.CubeIntoSlot();
 		Assert.Equal("Complete", GameScene.State(p1));
 		Assert.Equal(1, GC.Attainment.CurrentPuzzleIndex);
 		GameScene.Run("wait 2");
