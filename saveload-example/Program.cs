@@ -54,8 +54,8 @@ public static class Program
 
 		Wait(SaveLoad.Retain(2, Done));
 		var progress = new Progress { player = "Ann", chapter = 3, solved = new List<string> { "1:1", "1:2", "2:1" } };
-		Wait(SaveLoad.Save(new SaveLoad.DataHeader("Hutong", "Chapter 1"), new Progress { player = "Bo", chapter = 1 }, Done, 1));
 		Wait(SaveLoad.Save(new SaveLoad.DataHeader("Hutong", "Chapter 3", "3 puzzles solved", new Texture2D(16, 8)), progress, Done, 0));
+		Wait(SaveLoad.Save(new SaveLoad.DataHeader("Hutong", "Chapter 1"), new Progress { player = "Bo", chapter = 1 }, Done, 1));
 
 		// Reopening reads the headers back from disk and decodes the icons.
 		SaveLoad.Release();

@@ -120,6 +120,8 @@ public class SaveLoadTests : IDisposable
 		Retain();
 		var header = new SaveLoad.DataHeader("Title", icon: new Texture2D(2, 3));
 		Assert.Equal(Result.Metadata | Result.Save | Result.Success, SaveLoad.Save(header, 1, silent: true));
+		// A delete rewrites every slot's header; slot 0 keeps its icon.
+		Assert.Equal(Result.Metadata | Result.Delete | Result.Success, SaveLoad.Delete(slot: 1, silent: true));
 		SaveLoad.Release(true);
 		Assert.Equal(Result.Metadata | Result.Success, Retain());
 		var meta = default(SaveLoad.Metadata);

@@ -177,9 +177,9 @@ public class SaveLoadThreadedTests : IDisposable
 			var icon = new Texture2D(0, 0);
 			Assert.True(icon.LoadImage(Png(picture)));
 			Retain();
-			Save("without icon", 1);
 			Save("with icon", 0, icon: icon);
-			// ImmediateSave keeps the decoded icon in memory after a save.
+			Save("without icon", 1);
+			// ImmediateSave keeps the decoded icon in memory after a save, and its bytes for the next metadata write.
 			Assert.Same(icon, Meta(0).header.icon);
 			Assert.Null(Meta(1).header.icon);
 			Await(SaveLoad.Load(Handle, 0, silent: true), Result.Load);

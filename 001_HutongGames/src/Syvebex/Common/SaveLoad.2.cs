@@ -334,9 +334,6 @@ namespace Syvebex.Common
 				// The 0x0 size is a placeholder. LoadImage resizes the texture to fit the image.
 				icon = new Texture2D(0, 0);
 				bool result = icon.LoadImage(_iconData);
-				// The bytes are dropped whether or not decoding worked. A failure then shows up as
-				// FormatException.
-				_iconData = null;
 
 				if (!result)
 					throw new FormatException();
@@ -879,12 +876,6 @@ namespace Syvebex.Common
 			catch
 			{
 				return Result.Metadata | Result.Save | Result.Failure | Result.Subsystem;
-			}
-			finally
-			{
-				// Icon bytes are dropped from memory whether or not the write worked. The decoded
-				// icon stays.
-				metadata[slot].header.iconData = null;
 			}
 			#endregion
 
