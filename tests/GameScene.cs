@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 // Starts the example's scene for a test: progress in a fresh folder (or a given one), then the frames until the
 // main menu is up. Commands are the example's own. Stop loads an empty scene, so no scene object outlives its test.
@@ -39,10 +40,11 @@ static class GameScene
 		foreach (var c in commands) Commands.Run(c);
 	}
 
-	// Gaze at a pose ("PITCH YAW") and tap Grab.
-	public static void Tap(string pose)
+	// Tap Grab, first gazing at a pose ("PITCH YAW") when one is given.
+	public static void Tap(string pose = null)
 	{
-		Run("head " + pose, "frames 2", "press Grab", "frames 2", "release Grab", "frames 2");
+		if (pose != null) Run("head " + pose, "frames 2");
+		Run("press Grab", "frames 2", "release Grab", "frames 2");
 	}
 
 	// Puzzle 1: lift the cube with Grab, turn to its slot and drop it there with a second Grab.
@@ -51,6 +53,13 @@ static class GameScene
 		Run("head 11.63 -30.96", "frames 5", "press Grab", "frames 10", "release Grab", "frames 2",
 			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
 	}
+
+	public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+	{
+		Assert.True((expected - actual).magnitude <= tolerance, "expected " + V(expected) + ", got " + V(actual));
+	}
+
+	static string V(Vector3 v) { return v.x + ", " + v.y + ", " + v.z; }
 
 	// The FSM's active state, "-" while it is off.
 	public static string State(PlayMakerFSM fsm)

@@ -52,11 +52,6 @@ public class PlayerLoopJobTests : IDisposable
 		return go;
 	}
 
-	static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
-	{
-		Assert.True((expected - actual).magnitude <= tolerance, "expected " + expected + ", got " + actual);
-	}
-
 	// J17: a named effect is played from its pool at a point, fresh and unparented.
 	[Fact]
 	public void ParticleManager_PlayAt_PlaysPooledCopyAtPoint()
@@ -68,7 +63,7 @@ public class PlayerLoopJobTests : IDisposable
 		Assert.True(ps.gameObject.activeInHierarchy);
 		Assert.NotNull(ps.GetComponent<ParticleSystemFromPool>());
 		Assert.Null(ps.transform.parent);
-		Near(new Vector3(1f, 2f, 3f), ps.transform.position);
+		GameScene.Near(new Vector3(1f, 2f, 3f), ps.transform.position);
 		Assert.Null(m.Get("NoSuchFX"));
 	}
 
@@ -84,7 +79,7 @@ public class PlayerLoopJobTests : IDisposable
 
 		var playing = Object.FindObjectsOfType<ParticleSystemFromPool>().Select(p => p.GetComponent<ParticleSystem>()).Where(p => p.isPlaying).ToList();
 		Assert.Single(playing);
-		Near(at.transform.position, playing[0].transform.position);
+		GameScene.Near(at.transform.position, playing[0].transform.position);
 	}
 
 	// A one-shot copy goes back to its pool after its duration; a looping one only counts down once stopped.
@@ -148,7 +143,7 @@ public class PlayerLoopJobTests : IDisposable
 		h.highlighted = true;
 		var highlight = effect("FX_TK_Highlight");
 		Assert.NotNull(highlight);
-		Near(Vector3.one * (diagonal * 0.5f), highlight.transform.lossyScale);
+		GameScene.Near(Vector3.one * (diagonal * 0.5f), highlight.transform.lossyScale);
 
 		h.selected = true;
 		Assert.False(highlight.isPlaying);
@@ -181,10 +176,10 @@ public class PlayerLoopJobTests : IDisposable
 
 		var got = new ParticleSystem.Particle[4];
 		Assert.Equal(2, ps.GetParticles(got));
-		Near(new Vector3(1f, 0f, 0f), got[0].position);
-		Near(new Vector3(1f, 0f, 0f), got[0].velocity);
-		Near(new Vector3(0f, 1f, 0f), got[1].position);
-		Near(Vector3.zero, got[1].velocity);
+		GameScene.Near(new Vector3(1f, 0f, 0f), got[0].position);
+		GameScene.Near(new Vector3(1f, 0f, 0f), got[0].velocity);
+		GameScene.Near(new Vector3(0f, 1f, 0f), got[1].position);
+		GameScene.Near(Vector3.zero, got[1].velocity);
 	}
 
 	static OneShotAudioManager AudioManager(AudioClip named, AudioClip impact)
@@ -209,7 +204,7 @@ public class PlayerLoopJobTests : IDisposable
 		Assert.Equal("Ding", first.clip.name);
 		Assert.Equal(0.7f, first.volume);
 		Assert.Equal(1f, first.spatialBlend);
-		Near(new Vector3(0f, 0f, 5f), first.transform.position);
+		GameScene.Near(new Vector3(0f, 0f, 5f), first.transform.position);
 		var second = m.PlayAt("Ding", Vector3.zero, false, 1f, 1f);
 		Assert.NotSame(first, second);
 		Assert.Null(m.PlayAt("Missing", Vector3.zero, false, 1f, 1f));
@@ -232,7 +227,7 @@ public class PlayerLoopJobTests : IDisposable
 		target.transform.position = new Vector3(-2f, 0f, 0f);
 
 		Assert.Same(target.transform, source.transform.parent);
-		Near(new Vector3(-2f, 1f, 0f), source.transform.position);
+		GameScene.Near(new Vector3(-2f, 1f, 0f), source.transform.position);
 		Assert.True(source.loop);
 		Assert.Null(m.PlayOn(null, target.transform, Vector3.zero, false, 1f));
 	}
@@ -339,7 +334,7 @@ public class PlayerLoopJobTests : IDisposable
 		Assert.All(welded.Points, p => Assert.True(Mathf.Abs(p.x) < 0.5f && Mathf.Abs(p.y) < 0.5f && Mathf.Abs(p.z) < 0.5f, p.ToString()));
 		Assert.Equal(1f / 6f, welded.PointsHalfHeight, 4);
 		Assert.Equal(0.1f, welded.Volume, 4);
-		Near(new Vector3(5f, 2f, 0f), welded.transform.position);
+		GameScene.Near(new Vector3(5f, 2f, 0f), welded.transform.position);
 		Assert.Equal(30f, welded.transform.rotation.eulerAngles.y, 2);
 	}
 
@@ -381,17 +376,17 @@ public class PlayerLoopJobTests : IDisposable
 			OVRInput.SetLocalControllerPose(R, new Vector3(1f, 0f, 0f), Quaternion.Euler(0f, 0f, 45f));
 			OVRInput.SetControllerConnected(L, true);
 			poller.Update();
-			Near(new Vector3(-1f, 0f, 0f), poller.GetPosition(gear, InputRequest.position));
+			GameScene.Near(new Vector3(-1f, 0f, 0f), poller.GetPosition(gear, InputRequest.position));
 			OVRInput.SetControllerConnected(R, true);
 			poller.Update();
-			Near(new Vector3(1f, 0f, 0f), poller.GetPosition(gear, InputRequest.position));
+			GameScene.Near(new Vector3(1f, 0f, 0f), poller.GetPosition(gear, InputRequest.position));
 			Assert.Equal(45f, poller.GetRotation(gear, InputRequest.rotation).eulerAngles.z, 2);
 
 			OVRInput.SetControllerConnected(L, false);
 			OVRInput.SetControllerConnected(R, false);
 			OVRInput.SetLocalControllerPose(R, Vector3.zero, Quaternion.identity);
 			poller.Update();
-			Near(new Vector3(1f, 0f, 0f), poller.GetPosition(gear, InputRequest.position));
+			GameScene.Near(new Vector3(1f, 0f, 0f), poller.GetPosition(gear, InputRequest.position));
 		} finally {
 			OVRInput.SetControllerConnected(L, false);
 			OVRInput.SetControllerConnected(R, false);
@@ -480,7 +475,7 @@ public class PlayerLoopJobTests : IDisposable
 		PlayerLoop.Frames(30);
 		Assert.True(state.IsCollidingWithStatic);
 		Assert.True(state.IsColliding);
-		Near(Vector3.up, state.CollisionNormals.Single());
+		GameScene.Near(Vector3.up, state.CollisionNormals.Single());
 
 		state.GetComponent<Rigidbody>().isKinematic = true;
 		state.transform.position = new Vector3(0f, 5f, 0f);

@@ -51,8 +51,6 @@ public class TelekinesisTests : IDisposable
 		Run("frames 5", "press Grab", "frames 10", "release Grab", "frames 2");
 	}
 
-	static void Tap() { Run("press Grab", "frames 2", "release Grab", "frames 2"); }
-
 	// A recorder FSM on the scene's PuzzleFSMs object, standing in as the current puzzle's VO FSM.
 	static List<string> RecordVO(params string[] events)
 	{
@@ -73,13 +71,6 @@ public class TelekinesisTests : IDisposable
 		}
 		return fsm;
 	}
-
-	static void Near(Vector3 expected, Vector3 actual, float tolerance)
-	{
-		Assert.True((expected - actual).magnitude <= tolerance, "expected " + V(expected) + ", got " + V(actual));
-	}
-
-	static string V(Vector3 v) { return v.x + ", " + v.y + ", " + v.z; }
 
 	static float Depth(GameObject go) { return Vector3.Distance(Head.position, go.transform.position); }
 
@@ -173,9 +164,9 @@ public class TelekinesisTests : IDisposable
 		Assert.False(cube.GetComponent<Rigidbody>().useGravity);
 		Assert.Equal("Yes", IsHeld(cube));
 		Run("head 0 0", "wait 1");
-		Near(Head.position + Head.forward * depth, cube.transform.position, 0.1f);
+		GameScene.Near(Head.position + Head.forward * depth, cube.transform.position, 0.1f);
 
-		Tap();
+		GameScene.Tap();
 		Assert.Null(Player.TKObject);
 		Assert.True(cube.GetComponent<Rigidbody>().useGravity);
 		Assert.False(cube.GetComponent<Highlighter>().selected);
@@ -335,8 +326,8 @@ public class TelekinesisTests : IDisposable
 		NewGame();
 		Run("head 0 90", "frames 2");
 		var crosshair = Head.Find("P_Crosshair");
-		Near(Vector3.forward * 3.5f * 0.99f, crosshair.localPosition, 1e-3f);
-		Near(Vector3.one * 3.5f * 0.99f, crosshair.localScale, 1e-3f);
+		GameScene.Near(Vector3.forward * 3.5f * 0.99f, crosshair.localPosition, 1e-3f);
+		GameScene.Near(Vector3.one * 3.5f * 0.99f, crosshair.localScale, 1e-3f);
 	}
 
 	// J10: a target point pulls the shapes in its volume to itself once released.
@@ -352,9 +343,9 @@ public class TelekinesisTests : IDisposable
 		Grab(cube);
 		LookAt(slot.transform.position + new Vector3(0.4f, 0.5f, -0.3f));
 		Run("wait 1");
-		Tap();
+		GameScene.Tap();
 		Run("wait 3");
-		Near(slot.transform.position, cube.transform.position, 0.1f);
+		GameScene.Near(slot.transform.position, cube.transform.position, 0.1f);
 	}
 
 	// J11: a wrong shape is rejected; the cube held in its slot is not taken; released there it is accepted,
@@ -380,7 +371,7 @@ public class TelekinesisTests : IDisposable
 		Assert.False(slot.IsColliderDetected(cube.GetComponent<Collider>()));
 		Assert.Equal(slot.colorActive, LightColour("P1_CubeSlot"));
 
-		Tap();
+		GameScene.Tap();
 		Run("frames 4");
 		Assert.True(slot.IsColliderDetected(cube.GetComponent<Collider>()));
 		Assert.Equal(slot.colorAccepted, LightColour("P1_CubeSlot"));
@@ -401,7 +392,7 @@ public class TelekinesisTests : IDisposable
 		Grab(cube);
 		LookAt(slot.transform.position);
 		Run("wait 1");
-		Tap();
+		GameScene.Tap();
 		Run("frames 10");
 		var y = cube.transform.position.y;
 		Find("P1").GetComponent<ShapeTargetsComplete>().SetInactive();
@@ -458,10 +449,10 @@ public class TelekinesisTests : IDisposable
 		Run("wait 1");
 		Assert.Equal(new[] { "In" }, log);
 		Assert.NotEqual(target, slot.transform.position);
-		Tap();
+		GameScene.Tap();
 		Run("wait 1");
 		Assert.Equal(new[] { "In", "Out" }, log);
-		Near(target, slot.transform.position, 1e-3f);
+		GameScene.Near(target, slot.transform.position, 1e-3f);
 	}
 
 	// J12: the reset button lights on focus; a tap puts the resettable and the switch back and respawns.
@@ -479,7 +470,7 @@ public class TelekinesisTests : IDisposable
 		switchAnim.toggle = true;
 		Grab(cube);
 		Run("head 0 0", "wait 1");
-		Tap();
+		GameScene.Tap();
 		Run("wait 1");
 		Assert.True(Vector3.Distance(start, cube.transform.position) > 2f);
 
@@ -489,11 +480,11 @@ public class TelekinesisTests : IDisposable
 		Run("press Grab", "frames 2");
 		Assert.True(button.Find("ButtonLight_Clicked").gameObject.activeSelf);
 		Assert.False(button.Find("ButtonLight_Focused").gameObject.activeSelf);
-		Near(start, cube.transform.position, 0.02f);
+		GameScene.Near(start, cube.transform.position, 0.02f);
 		Assert.False(switchAnim.toggle);
 		Run("release Grab", "frames 2");
 		Assert.True(first == null);
-		Near(spawner.transform.position, Spheres().Single().transform.position, 0.3f);
+		GameScene.Near(spawner.transform.position, Spheres().Single().transform.position, 0.3f);
 		Run("head 0 0", "wait 1");
 		Assert.True(button.Find("ButtonLight_Unlit").gameObject.activeSelf);
 	}
@@ -529,13 +520,13 @@ public class TelekinesisTests : IDisposable
 		var cube = Find("P1_Cube");
 		RunAction<SetResettableResetPosition>(a => { a.resettable = cube.GetComponent<Resettable>(); a.transform = Find("P2_Spawner").transform; });
 		RunAction<ForceReset>();
-		Near(Find("P2_Spawner").transform.position, cube.transform.position, 1e-4f);
+		GameScene.Near(Find("P2_Spawner").transform.position, cube.transform.position, 1e-4f);
 
 		cube.transform.position = new Vector3(0f, 0.5f, 3f);
 		RunAction<UpdateResettableResetPosition>();
 		cube.transform.position = new Vector3(1f, 0.5f, 2f);
 		RunAction<ForceReset>();
-		Near(new Vector3(0f, 0.5f, 3f), cube.transform.position, 1e-4f);
+		GameScene.Near(new Vector3(0f, 0.5f, 3f), cube.transform.position, 1e-4f);
 	}
 
 	// J12: glass hitting a fracture surface breaks into its shards; its clone comes back on reset.
@@ -566,7 +557,7 @@ public class TelekinesisTests : IDisposable
 		Level.ForceReset();
 		Run("frames 2");
 		var clone = Object.FindObjectsOfType<Fracturable>().Single();
-		Near(start, clone.transform.position, 0.05f);
+		GameScene.Near(start, clone.transform.position, 0.05f);
 	}
 
 	// J13: gaze focus and the tap's down, held and up reach the receivers: FSM events and a method call.
@@ -608,10 +599,10 @@ public class TelekinesisTests : IDisposable
 		sw.sfxToggle2 = Clip("Toggle2");
 		sw.triggeredAnim = sw.switchAnim;
 		Run("head 7.13 -90", "frames 2");
-		Tap();
+		GameScene.Tap();
 		Assert.True(sw.switchAnim.toggle);
 		Assert.Equal(new[] { "Toggle2" }, Sounds(switchObject));
-		Tap();
+		GameScene.Tap();
 		Assert.Equal(1, sw.counter);
 
 		Run("wait 1");
@@ -621,7 +612,7 @@ public class TelekinesisTests : IDisposable
 		Run("wait 1");
 		Assert.Equal("Done", GameScene.State(reverse));
 
-		Tap();
+		GameScene.Tap();
 		Assert.False(sw.switchAnim.toggle);
 		Assert.Contains("Toggle1", Sounds(switchObject));
 		Run("wait 1");
@@ -640,16 +631,16 @@ public class TelekinesisTests : IDisposable
 		animator.poses = Poses(home, up);
 		button.AddComponent<EventSendKeyPose>().keyPoseAnimator = animator;
 		Run("frames 2", "head 0 90", "frames 2");
-		Tap();
+		GameScene.Tap();
 		Run("wait 1");
-		Near(up, button.transform.localPosition, 1e-3f);
+		GameScene.Near(up, button.transform.localPosition, 1e-3f);
 		Assert.Equal(1, animator.KeyPoseIndex);
 
 		LookAt(button.transform.position);
 		Run("frames 2");
-		Tap();
+		GameScene.Tap();
 		Run("wait 1");
-		Near(home, button.transform.localPosition, 1e-3f);
+		GameScene.Near(home, button.transform.localPosition, 1e-3f);
 		Assert.Equal(0, animator.KeyPoseIndex);
 	}
 
@@ -673,7 +664,7 @@ public class TelekinesisTests : IDisposable
 		curtain.ShowLoadingScreen(true);
 		Run("wait 1");
 		Assert.Equal(1, shown);
-		Near(raised, p1.transform.localPosition, 1e-3f);
+		GameScene.Near(raised, p1.transform.localPosition, 1e-3f);
 
 		var action = RunAction<KeyPoseAnimatorSetIndex>(a => {
 			a.gameObject = Owner(p1);
@@ -687,6 +678,6 @@ public class TelekinesisTests : IDisposable
 		Run("wait 1");
 		Assert.Equal("Done", GameScene.State(action));
 		Assert.False(cube.isKinematic);
-		Near(Vector3.zero, p1.transform.localPosition, 1e-3f);
+		GameScene.Near(Vector3.zero, p1.transform.localPosition, 1e-3f);
 	}
 }

@@ -51,7 +51,7 @@ public class GameObjectPool<TComponent, TFromPool> : MonoBehaviour
 
 		TFromPool found = instances.Find(item => !item.gameObject.activeSelf);
 		if (found == null) {
-			if (instances.Count < maxSize || instances.Count == 0) {
+			if (instances.Count < maxSize) {
 				found = Create();
 			} else {
 				found = instances[0];

@@ -6,7 +6,7 @@ using System;
 /// Runs in the editor too, so targets snap to their follow objects while editing.
 /// </summary>
 [ExecuteInEditMode]
-[UnityEngine.SelectionBase]
+[SelectionBase]
 public class IKTarget : MonoBehaviour 
 {
 	public Transform followTransform;

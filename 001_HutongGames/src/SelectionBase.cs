@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Clicking a child in the Scene view selects this object instead.
 /// </summary>
-[UnityEngine.SelectionBase]
+[SelectionBase]
 public class SelectionBase : MonoBehaviour {
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
 		{
 			return (T)Cloner.Instantiate(original, t => { t.position = position; t.rotation = rotation; });
 		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectsOfType(typeof(T)).FirstOrDefault(); }
 		public static Object[] FindObjectsOfType(Type type) { return Scene.Active(type, false).ToArray(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
@@ -52,7 +51,6 @@ namespace UnityEngine
 		internal bool activeSelfFlag = true;
 		internal bool isAsset, dontDestroyOnLoad;
 
-		public GameObject() : this("New Game Object") {}
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -104,7 +102,6 @@ namespace UnityEngine
 		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return transform.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
 
@@ -132,9 +129,7 @@ namespace UnityEngine
 		public string tag { get { return gameObjectRef.tag; } set { gameObjectRef.tag = value; } }
 		public bool CompareTag(string t) { return gameObjectRef.CompareTag(t); }
 
-		public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
 		public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
@@ -162,7 +157,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { Messaging.Send(gameObject, methodName); }
 		public void SendMessage(string methodName, object value) { Messaging.Send(gameObject, methodName, value); }
 	}
 
@@ -183,10 +177,7 @@ namespace UnityEngine
 		internal bool started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopAllCoroutines() { Coroutine.StopAll(this); }
-		public void Invoke(string methodName, float time) { Lifecycle.invokes.Add(new Lifecycle.Invocation(this, methodName, Time.time + time)); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -254,17 +245,9 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		// In local space, as the engine's Rotate(Vector3) does.
+		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 
 		public Transform Find(string path)
 		{
@@ -275,12 +258,5 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public bool IsChildOf(Transform other)
-		{
-			for (var t = this; t != null; t = t.parentRef) if (t == other) return true;
-			return false;
-		}
 	}
-
-	public enum Space { World, Self }
 }

@@ -18,8 +18,6 @@ namespace UnityEngine
 		public static void LogError(object message) { Write("[Error] ", message); }
 		public static void LogException(Exception exception) { Write("[Exception] ", exception); }
 		public static void DrawRay(Vector3 start, Vector3 dir) {}
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) {}
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) {}
 		public static void Break() {}
 	}
 
@@ -234,7 +232,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public abstract class PropertyAttribute : Attribute { public int order { get; set; } }

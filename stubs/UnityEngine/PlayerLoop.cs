@@ -42,7 +42,6 @@ namespace UnityEngine
 
 			Lifecycle.Broadcast("Update");
 			Coroutine.Resume(Coroutine.Phase.Update);
-			Lifecycle.RunInvokes();
 			if (Updated != null) Updated();
 
 			float dt = Time.deltaTime;
@@ -142,12 +141,6 @@ namespace UnityEngine
 
 	internal static class Lifecycle
 	{
-		internal struct Invocation
-		{
-			public Invocation(MonoBehaviour owner, string method, float at) { this.owner = owner; this.method = method; this.at = at; }
-			public MonoBehaviour owner; public string method; public float at;
-		}
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		static readonly List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
 
@@ -201,14 +194,6 @@ namespace UnityEngine
 		{
 			foreach (var mb in Scene.Active<MonoBehaviour>())
 				if (mb.started && mb.enabledNotified && !mb.destroyed) Messaging.Call(mb, message);
-		}
-
-		internal static void RunInvokes()
-		{
-			foreach (var inv in invokes.Where(i => i.at <= Time.time).ToList()) {
-				invokes.Remove(inv);
-				if (inv.owner != null) Messaging.Call(inv.owner, inv.method);
-			}
 		}
 
 		internal static void ScheduleDestroy(Object obj, float at)

@@ -99,7 +99,6 @@ namespace UnityEngine
 		Vector3[] positions = new Vector3[2];
 
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public Vector3 GetPosition(int index) { return positions[index]; }
 	}
 
 	public class Mesh : Object {}
@@ -208,9 +207,7 @@ namespace UnityEngine
 
 	public class Light : Behaviour
 	{
-		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
 	}
 
 	// Editor drawing: nothing is drawn here.

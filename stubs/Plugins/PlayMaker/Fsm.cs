@@ -64,7 +64,6 @@ namespace HutongGames.PlayMaker
 		public MonoBehaviour Owner { get; internal set; }
 		public FsmVariables Variables { get; private set; }
 		public FsmState ActiveState { get; internal set; }
-		public string StartState { get; set; }
 
 		bool Runnable { get { return Owner != null && Owner.isActiveAndEnabled; } }
 
@@ -99,7 +98,7 @@ namespace HutongGames.PlayMaker
 
 		internal FsmState FindState(string name) { return states.Find(s => s.Name == name); }
 
-		// Enters the start state (the first state when none is named).
+		// Enters the start state: the first state added.
 		internal void Start()
 		{
 			started = true;
@@ -108,8 +107,7 @@ namespace HutongGames.PlayMaker
 				foreach (FsmState s in states)
 					foreach (FsmStateAction a in s.Actions) BindVariables(a);
 			}
-			FsmState start = StartState != null ? FindState(StartState) : (states.Count > 0 ? states[0] : null);
-			if (start != null) EnterState(start);
+			if (states.Count > 0) EnterState(states[0]);
 		}
 
 		internal void Stop()

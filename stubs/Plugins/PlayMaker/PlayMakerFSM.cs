@@ -1,6 +1,5 @@
 // Stand-in for PlayMaker's FSM component and its global variables.
 using System;
-using System.Globalization;
 using HutongGames.PlayMaker;
 using UnityEngine;
 
@@ -22,8 +21,6 @@ public class PlayMakerFSM : MonoBehaviour
 
 	// Host API for building an FSM in code. Actions are created here, reset as the PlayMaker editor
 	// does, and then returned for the host to set their fields.
-	public string StartState { get { return fsm.StartState; } set { fsm.StartState = value; } }
-
 	public FsmState AddState(string name)
 	{
 		var state = new FsmState(name);
@@ -99,9 +96,6 @@ public class PlayMakerGlobals : ScriptableObject
 			string value = parts.Length > 2 ? parts[2] : null;
 			switch (parts[0]) {
 			case "bool": Variables.AddBool(parts[1], value != null && bool.Parse(value)); break;
-			case "int": Variables.AddInt(parts[1], value == null ? 0 : int.Parse(value, CultureInfo.InvariantCulture)); break;
-			case "float": Variables.AddFloat(parts[1], value == null ? 0f : float.Parse(value, CultureInfo.InvariantCulture)); break;
-			case "string": Variables.AddString(parts[1], value ?? string.Empty); break;
 			case "object": Variables.AddObject(parts[1], null); break;
 			default: throw new FormatException("PlayMakerGlobals: unknown variable type '" + parts[0] + "'");
 			}

@@ -119,16 +119,11 @@ namespace HutongGames.PlayMaker
 		public FsmString FindFsmString(string name) { return StringVariables.Find(v => v.Name == name); }
 		public FsmObject FindFsmObject(string name) { return ObjectVariables.Find(v => v.Name == name); }
 		public FsmBool GetFsmBool(string name) { return FindFsmBool(name) ?? new FsmBool(name); }
-		public FsmInt GetFsmInt(string name) { return FindFsmInt(name) ?? new FsmInt(name); }
-		public FsmFloat GetFsmFloat(string name) { return FindFsmFloat(name) ?? new FsmFloat(name); }
-		public FsmString GetFsmString(string name) { return FindFsmString(name) ?? new FsmString(name); }
 		public FsmObject GetFsmObject(string name) { return FindFsmObject(name) ?? new FsmObject(name); }
 
 		// Host API: declare a variable with its starting value.
 		public FsmBool AddBool(string name, bool value) { return Add(BoolVariables, new FsmBool(name) { Value = value }); }
 		public FsmInt AddInt(string name, int value) { return Add(IntVariables, new FsmInt(name) { Value = value }); }
-		public FsmFloat AddFloat(string name, float value) { return Add(FloatVariables, new FsmFloat(name) { Value = value }); }
-		public FsmString AddString(string name, string value) { return Add(StringVariables, new FsmString(name) { Value = value }); }
 		public FsmObject AddObject(string name, UnityEngine.Object value) { return Add(ObjectVariables, new FsmObject(name) { Value = value }); }
 
 		static T Add<T>(List<T> list, T variable) where T : NamedVariable
