@@ -455,7 +455,8 @@ public class TelekinesisTests : IDisposable
 		GameScene.Near(target, slot.transform.position, 1e-3f);
 	}
 
-	// J12: the reset button lights on focus; a tap puts the resettable and the switch back and respawns.
+	// J12: the reset button lights on focus; a tap puts the resettable and the switch back and respawns, also when
+	// the spawned sphere is kinematic and still rests on the spawn node.
 	[Fact]
 	public void Reset_TapPutsPuzzleBack()
 	{
@@ -463,6 +464,7 @@ public class TelekinesisTests : IDisposable
 		var cube = Find("P1_Cube");
 		var start = cube.transform.position;
 		var spawner = Find("P2_Spawner").GetComponent<Spawner>();
+		spawner.spawnObject.GetComponent<Rigidbody>().isKinematic = true;
 		spawner.Spawn();
 		Run("frames 2");
 		var first = Spheres().Single();
@@ -484,7 +486,7 @@ public class TelekinesisTests : IDisposable
 		Assert.False(switchAnim.toggle);
 		Run("release Grab", "frames 2");
 		Assert.True(first == null);
-		GameScene.Near(spawner.transform.position, Spheres().Single().transform.position, 0.3f);
+		GameScene.Near(spawner.transform.position, Spheres().Single().transform.position);
 		Run("head 0 0", "wait 1");
 		Assert.True(button.Find("ButtonLight_Unlit").gameObject.activeSelf);
 	}

@@ -51,8 +51,9 @@ namespace UnityEngine
 			foreach (var p in Scene.Active<ParticleSystem>()) p.Advance(dt);
 
 			Lifecycle.Broadcast("LateUpdate");
-			Coroutine.Resume(Coroutine.Phase.EndOfFrame);
+			// Destroys take effect before the frame ends; one called from an end-of-frame coroutine waits for the next frame.
 			Lifecycle.RunDestroys();
+			Coroutine.Resume(Coroutine.Phase.EndOfFrame);
 			inFrame = false;
 			SceneLoader.RunPending();
 		}
