@@ -63,7 +63,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public string tag = "Untagged";
 		public int layer;
 		public bool isStatic;

@@ -46,7 +46,6 @@ namespace HutongGames.PlayMaker
 	public class FsmFloat : NamedVariable
 	{
 		public FsmFloat() {}
-		public FsmFloat(string name) : base(name) {}
 
 		public float Value { get; set; }
 		public override object RawValue { get { return Value; } set { Value = (float)value; } }
@@ -58,7 +57,6 @@ namespace HutongGames.PlayMaker
 	public class FsmString : NamedVariable
 	{
 		public FsmString() {}
-		public FsmString(string name) : base(name) {}
 
 		public string Value { get; set; }
 		public override object RawValue { get { return Value; } set { Value = (string)value; } }
