@@ -54,7 +54,7 @@ static class GameScene
 			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
 	}
 
-	public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+	public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
 	{
 		Assert.True((expected - actual).magnitude <= tolerance, "expected " + V(expected) + ", got " + V(actual));
 	}

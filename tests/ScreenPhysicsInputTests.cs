@@ -184,19 +184,19 @@ public class ScreenPhysicsInputTests : IDisposable
 		Assert.Equal(45f, near.eulerAngles.y, 3);
 		Assert.Same(eye, byDefault.target);
 		Assert.Same(hand, ik.followTransform);
-		GameScene.Near(new Vector3(2f, 2f, 3f), ik.transform.position);
+		GameScene.Near(new Vector3(2f, 2f, 3f), ik.transform.position, 1e-3f);
 		Assert.Equal(180f, ik.transform.eulerAngles.y, 2);
 		ik.followTransform2 = Obj("Foot").transform;
 		ik.followTransformOffset2 = Vector3.up;
 		PlayerLoop.Frames(59);
-		GameScene.Near(Vector3.up, ik.transform.position);
+		GameScene.Near(Vector3.up, ik.transform.position, 1e-3f);
 		Assert.Equal(300f, cursor.transform.eulerAngles.z, 1);
 		Assert.Equal(45f, fan.transform.eulerAngles.y, 1);
 
 		fan.enabled = false;
 		Assert.False(body.isKinematic);
 		// The same rate as the spin it had: 45 degrees a second about up.
-		GameScene.Near(Vector3.up * (45f * Mathf.Deg2Rad), body.angularVelocity);
+		GameScene.Near(Vector3.up * (45f * Mathf.Deg2Rad), body.angularVelocity, 1e-3f);
 	}
 
 	// A new sprite over a shown one fades the old out first; pausing stops a fade at full alpha and hides the
