@@ -94,11 +94,10 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 	}
 
+	// Nothing is drawn here, so the line's points are not kept.
 	public class LineRenderer : Renderer
 	{
-		Vector3[] positions = new Vector3[2];
-
-		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetPosition(int index, Vector3 position) {}
 	}
 
 	public class Mesh : Object {}
