@@ -14,21 +14,18 @@ public class PTAExtraTool : MonoBehaviour
         ChangeNamesOfObject();
         }else{
         //Destroy the tool before get into next stage
-        Destroy(this);
+        DestroyImmediate(this);
         }
     }
 
     /// <summary>
-    /// Each child gets a new PTAExtraTool with ChangeNames set, so its own Start renames its
+    /// Each child gets a new PTAExtraTool with this one's flag set, so its own Start renames its
     /// children next frame and the rename walks down the hierarchy.
     /// </summary>
     public void ChangeNamesOfObject()
     {
      //Get childs of Ragdoll.
      foreach (Transform Objects in transform) {
-        // Add this script into childs go ,will get into start() in next frame
-         Objects.gameObject.AddComponent<PTAExtraTool>().ChangeNames = true ;
-
          //Check does these gameobjects add TrueName Script ?
          if ( Objects.gameObject.GetComponent<TrueName>() == null) {
              //Add TrueName Script if they dont have it 
@@ -39,6 +36,9 @@ public class PTAExtraTool : MonoBehaviour
          // The random suffix is a float in the range 0 to 10, so two children can seldom share a
          // name.
          if (ChangeBack == false) {
+        // Add this script into childs go ,will get into start() in next frame
+         Objects.gameObject.AddComponent<PTAExtraTool>().ChangeNames = true ;
+
          // Rename child with their True Name and add Number end of name 
          Objects.name = Objects.gameObject.GetComponent<TrueName>().a + "(" + Random.Range(0f, 10f) + ")" ;
          }else{
