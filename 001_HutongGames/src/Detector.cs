@@ -86,9 +86,8 @@ public class Detector : MonoBehaviour
     {
         if (!triggerers.Contains(other)) return;
 
-        // StopFiring runs before Remove so that triggerers[0] still exists. It also runs when
-        // firing was never started.
-        if (triggerersQty == 1)
+        // StopFiring runs before Remove so that triggerers[0] still exists.
+        if (triggerersQty == 1 && firing)
         {
             StopFiring();
         }

@@ -103,6 +103,11 @@ public class GameLocalisationData : ScriptableResource {
         // Stops one line early, so the file must end with a newline or its last row is lost.
         for (int i = 1; i < localisationStringArray.Length - 1; ++i)
         {
+            if (localisationStringArray[i].Length == 0)
+            {
+                continue;
+            }
+
             string[] translations = localisationStringArray[i].Split("|"[0]);
 
             for (int j = 1; j <= NumLanguages; ++j)

@@ -119,6 +119,7 @@ public class MenuContainerChapterSelect : MonoBehaviour {
 	/// </summary>
 	void OnDisable(){
 		foreach (PuzzleElem elem in puzzleElems) {
+			Destroy (elem.meshRenderer.material);
 			Destroy (elem.gameObject);
 		}
 		puzzleElems.Clear();

@@ -27,7 +27,10 @@ public class PlatformSpecificBehaviours : MonoBehaviour
 				Behaviour[] array2 = behaviours;
 				foreach (Behaviour behaviour in array2)
 				{
-					behaviour.enabled = true;
+					if (behaviour != null)
+					{
+						behaviour.enabled = true;
+					}
 				}
 				return;
 			}
@@ -36,7 +39,7 @@ public class PlatformSpecificBehaviours : MonoBehaviour
 		foreach (RuntimePlatform runtimePlatform2 in array)
 		{
 			// A WindowsEditor entry is ignored while Oculus mode is on; null behaviours are
-			// skipped when disabling, but not when enabling.
+			// skipped.
 			if (runtimePlatform2 != RuntimePlatform.WindowsEditor || !Platform.IsOculusModeEnabled)
 			{
 				if (runtimePlatform2 != Application.platform)

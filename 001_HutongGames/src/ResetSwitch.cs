@@ -113,8 +113,8 @@ public class ResetSwitch : MonoBehaviour
 		clicked = false;
 		if (focused) {
 			buttonLightUnlit.SetActive(false);
-			buttonLightFocused.SetActive(false);
-			buttonLightClicked.SetActive(true);
+			buttonLightFocused.SetActive(true);
+			buttonLightClicked.SetActive(false);
 		}
 		else {
 			buttonLightUnlit.SetActive(true);

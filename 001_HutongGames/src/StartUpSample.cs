@@ -15,7 +15,7 @@ public class StartupSample : MonoBehaviour {
 		yield return new WaitForSeconds(delayBeforeLoad);
 		Debug.Log ("[LoadLevel] " + sceneToLoad + " Time: " + Time.time);
 		var startTime = Time.realtimeSinceStartup;
-		var async = Application.LoadLevelAsync(1);
+		var async = Application.LoadLevelAsync(sceneToLoad);
 		yield return async;
 		Debug.Log ("[SceneLoad] Completed: " + (Time.realtimeSinceStartup - startTime).ToString("F2") + " sec(s)");
 	}

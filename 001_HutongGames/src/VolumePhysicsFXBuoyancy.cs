@@ -155,7 +155,7 @@ public class VolumePhysicsFXBuoyancy : MonoBehaviour {
 			if (sqrVelocity >= entryVSqr) {
 				float maxSqrVelocity = entryMaxVolumeVelocity * entryMaxVolumeVelocity;
 				OneShotAudioManager.inst.PlayAt("water_entry_fast", other.transform.position, false,
-					Mathf.Min(1, sqrVelocity / (maxSqrVelocity - entryVSqr)), GetPitchForMass(otherRb.mass));
+					Mathf.Min(1, (sqrVelocity - entryVSqr) / (maxSqrVelocity - entryVSqr)), GetPitchForMass(otherRb.mass));
 			} else {
 				OneShotAudioManager.inst.PlayAt("water_entry_slow", other.transform.position, false,
 				                                                      sqrVelocity/entryVSqr, GetPitchForMass(other.GetComponent<Rigidbody>().mass));

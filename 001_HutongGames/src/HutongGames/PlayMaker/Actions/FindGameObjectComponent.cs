@@ -30,9 +30,9 @@ namespace HutongGames.PlayMaker.Actions
 			// Calls Finish first; the lookup below still completes in this same call.
 			Finish();
 			UnityEngine.GameObject gameObject;
-			// An empty tag that is not None still takes the tag path, and FindGameObjectWithTag
-			// may throw on an unknown tag.
-			if (!withTag.IsNone)
+			// The default "Untagged" means no tag. An empty tag that is not None still takes the tag
+			// path, and FindGameObjectWithTag may throw on an unknown tag.
+			if (!withTag.IsNone && withTag.Value != "Untagged")
 			{
 				if (!string.IsNullOrEmpty(objectName.Value))
 				{

@@ -39,8 +39,7 @@ namespace HutongGames.PlayMaker.Actions
 		}
 
 		/// <summary>
-		/// Compares by name only, so any object with the same name counts; store is never written
-		/// here.
+		/// Compares by name only, so any object with the same name counts.
 		/// </summary>
 		private void DoIsKinematic()
 		{
@@ -50,6 +49,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				flag = name == tKObject.name;
 			}
+			store.Value = flag;
 			base.Fsm.Event(flag ? trueEvent : falseEvent);
 		}
 	}
