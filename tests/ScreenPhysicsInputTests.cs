@@ -449,8 +449,8 @@ public class ScreenPhysicsInputTests : IDisposable
 	}
 
 	// Constraint triggers lock any body (flags combined) or only listed ones; target-plane triggers switch all
-	// active planes or only listed ones, for any object or only listed ones; a ball drain removes the collider
-	// (only) of tagged objects; the kinematic toggle switches only the bodies below it dynamic at enable.
+	// active planes or only listed ones, for any object or only listed ones; a ball drain deletes tagged
+	// objects; the kinematic toggle switches only the bodies below it dynamic at enable.
 	[Fact]
 	public void Triggers_Constraints_TargetPlanes_KinematicToggle()
 	{
@@ -489,8 +489,9 @@ public class ScreenPhysicsInputTests : IDisposable
 		b.tag = "TagTKInteractive";
 		enter(drain, a);
 		enter(drain, b);
+		PlayerLoop.Frame();
 		Assert.NotNull(a.GetComponent<Collider>());
-		Assert.True(b.GetComponent<Collider>() == null && b != null);
+		Assert.True(b == null);
 
 		var root = Body("Root", new Vector3(0f, 60f, 0f));
 		var frozen = Body("Frozen", new Vector3(3f, 60f, 0f));

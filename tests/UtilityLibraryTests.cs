@@ -139,11 +139,12 @@ public class UtilityLibraryTests
 		Assert.False(new[] { 1, 2, 3 }.HasDuplicates());
 		Assert.False(new[] { 1 }.HasDuplicates());
 
-		// k is always below n, so every element leaves its place.
 		var shuffled = Enumerable.Range(0, 10).ToArray();
 		shuffled.Shuffle();
 		Assert.Equal(Enumerable.Range(0, 10), shuffled.OrderBy(x => x));
-		Assert.All(Enumerable.Range(0, 10), i => Assert.NotEqual(i, shuffled[i]));
+		// An element may keep its place: two elements come out in both orders.
+		var orders = Enumerable.Range(0, 50).Select(_ => { var pair = new[] { 0, 1 }; pair.Shuffle(); return pair[0]; });
+		Assert.Equal(new[] { 0, 1 }, orders.Distinct().OrderBy(x => x));
 	}
 
 	[Fact]

@@ -4,8 +4,7 @@ public class DeleteBall : MonoBehaviour {
 
 	void OnTriggerEnter (Collider other){
 		if (other.CompareTag("TagTKInteractive")){
-			// This destroys only the Collider component; the GameObject stays.
-			Destroy(other);
+			Destroy(other.gameObject);
 		}
 	}
 }

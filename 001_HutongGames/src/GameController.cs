@@ -457,7 +457,7 @@ public class GameController : MonoBehaviour
 	
 	/// <summary>
 	/// Runs when the camera has faded to black. The pause flag decides which way to go: pause if
-	/// set, resume if it is cleared while the level is hidden, and nothing otherwise.
+	/// set, resume if it is cleared while the pause menu is shown, and nothing otherwise.
 	/// </summary>
 	public void FadeComplete()
 	{
@@ -514,7 +514,7 @@ public class GameController : MonoBehaviour
 				MenuPause.Show(true);
 			}
 		}
-		else if (!LevelRoot.activeSelf)
+		else if (MenuPause.container.activeSelf)
 		{
 			LevelRoot.SetActive(true);
 			SubtitleContainer.gameObject.SetActive(true);
@@ -557,7 +557,9 @@ public class GameController : MonoBehaviour
 		}
 		else
 		{
-			// ignore fade state
+			// Resumed from a pause that hid nothing (the level was not showing): only the
+			// subtitles that Pause hid come back.
+			SubtitleContainer.gameObject.SetActive(true);
 		}
 	}
 

@@ -27,17 +27,16 @@ public class GlobalControllers : MonoBehaviour
 		
 		Application.targetFrameRate = 60;
 		
-		PlayMakerGlobals.Instance.Variables.GetFsmBool("WatchedIntro").Value = watchedTitleSequence;
-		PlayMakerGlobals.Instance.Variables.GetFsmObject("GlobalController").Value = this;
-		titleSequence.enabled = true;
-		
-		// The PlayMaker globals above are already set before a duplicate destroys itself.
 		if (GameController.Instance.Globals != gameObject)
 		{
 			Debug.LogWarning("GlobalControllers already exists, destroying clone!");
 			Destroy(gameObject);
 			return;
 		}
+		
+		PlayMakerGlobals.Instance.Variables.GetFsmBool("WatchedIntro").Value = watchedTitleSequence;
+		PlayMakerGlobals.Instance.Variables.GetFsmObject("GlobalController").Value = this;
+		titleSequence.enabled = true;
 		
 		
 	}

@@ -30,7 +30,10 @@ public class IKTarget : MonoBehaviour
 		// The path is only looked up while followTransform is unassigned, so it is resolved once
 		// and then kept.
 		if (followTransformPath != null && followTransformPath != "" && followTransform == null) {
-			followTransform = GameObject.Find (followTransformPath).transform;
+			GameObject followObject = GameObject.Find (followTransformPath);
+			if (followObject != null) {
+				followTransform = followObject.transform;
+			}
 		}
 		if (followTransform != null && useFollowTransform) {
 			// The offset is in the follow object's local space: (0,0,1) lands one unit along its

@@ -56,7 +56,7 @@ public class KeyPoseAnimator : MonoBehaviour
 			return false;
 		}
 
-		if (_numConcurrentAnims > 1)
+		if (_numConcurrentAnims > 0)
 		{
 			Debug.LogWarning("KeyPoseAnimator only supports 1 animation at a time.");
 			return false;
@@ -72,8 +72,7 @@ public class KeyPoseAnimator : MonoBehaviour
             toggleRigidbodiesKinematic = GetComponent<ToggleRigidbodiesKinematic>();
 		}
 
-		// Only the first overlapping animation makes bodies kinematic; _AnimationFinished restores
-		// them when the count drops back to zero.
+		// _AnimationFinished restores the bodies when the count drops back to zero.
 		if(_numConcurrentAnims == 0 && toggleRigidbodiesKinematic != null && setRigidbodiesAsKinematicOnAnimate)
 		{
 			toggleRigidbodiesKinematic.SetKinematic(true);

@@ -245,7 +245,8 @@ public class LevelController : MonoBehaviour
     {
         yield return new WaitForSeconds(clipLength);
 
-        GameController.Instance.VOFSM.SendEvent("ClipComplete");
+        if (GameController.Instance.VOFSM != null)
+            GameController.Instance.VOFSM.SendEvent("ClipComplete");
         GameController.Instance.LevelFSM.SendEvent("ClipComplete");
     }
     #endregion
@@ -827,7 +828,8 @@ public class LevelController : MonoBehaviour
         if (_puzzleMetaCurrent.puzzleLookAtReceiver == null)
         {
             GameController.Instance.LevelFSM.SendEvent("OnPuzzleNext");
-            GameController.Instance.VOFSM.SendEvent("OnPuzzleNext");
+            if (GameController.Instance.VOFSM != null)
+                GameController.Instance.VOFSM.SendEvent("OnPuzzleNext");
         }
         else
         {

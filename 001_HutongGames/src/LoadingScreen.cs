@@ -24,9 +24,7 @@ public class LoadingScreen : MonoBehaviour
         _isCurtainShown = value;
 
         _keyPoseAnimator.AnimateToPose(value ? 1 : 0);
-        // A new handler is added on every change of state and never removed, so later completions
-        // call OnLoadingScreenShown more than once.
-        _keyPoseAnimator.OnAnimationComplete += (index) =>
+        _keyPoseAnimator.OnAnimationComplete = (index) =>
             {
                 if (index == 1 && OnLoadingScreenShown != null)
                 {

@@ -131,6 +131,8 @@ public class MenuButtonBase : MonoBehaviour {
 			_multiTapTime -= Time.deltaTime;
 		}else{
 			_multiTapTime = _multiTapTimeMax;
+			// Repeats come faster than the click lockout, which is only for separate taps.
+			_clickTimer = 0;
 			OnTap ();
 		}
 	}
@@ -153,6 +155,7 @@ public class MenuButtonBase : MonoBehaviour {
 			buttonsToDisableOnClick[i].Hide();	
 		}
 		
+		Click();
 		OnEventTap();
 	}
 	

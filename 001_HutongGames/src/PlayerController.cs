@@ -955,7 +955,9 @@ public class PlayerController : MonoBehaviour
 														
 														if (go.CompareTag ("TagTKInteractive")) {
 																GameController.Instance.LevelFSM.SendEvent("Attempted Interaction");
-																GameController.Instance.VOFSM.SendEvent("Attempted Interaction");
+																if (GameController.Instance.VOFSM != null) {
+																		GameController.Instance.VOFSM.SendEvent("Attempted Interaction");
+																}
 														}
 												}
 										}
@@ -1010,7 +1012,9 @@ public class PlayerController : MonoBehaviour
 													
 													if (tkInteractiveCurrent.weight == TKInterativeObject.Weight.Heavy && !PowerTKHeavyPickupAllowed) {
 															GameController.Instance.LevelFSM.SendEvent ("Attempted Interaction");
-															GameController.Instance.VOFSM.SendEvent ("Attempted Interaction");
+															if (GameController.Instance.VOFSM != null) {
+																	GameController.Instance.VOFSM.SendEvent ("Attempted Interaction");
+															}
 															
 															break;
 													}
@@ -1042,7 +1046,7 @@ public class PlayerController : MonoBehaviour
 						// Fires only while the depth is being pushed outward against the clamp; a
 						// depth already resting at the maximum with no recent depth input stays
 						// silent.
-						if (Mathf.Approximately (gameObjectHeldTargetZDepth, kTKMaxDistance) && timerAfterDepthChange > 0 && targetDepthDelta > 0) {
+						if (Mathf.Approximately (gameObjectHeldTargetZDepth, kTKMaxDistance) && timerAfterDepthChange > 0 && targetDepthDelta > 0 && GameController.Instance.VOFSM != null) {
 								GameController.Instance.VOFSM.SendEvent ("Reached Max Z Depth");
 						}
 

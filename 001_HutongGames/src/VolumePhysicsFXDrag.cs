@@ -10,8 +10,11 @@ public class VolumePhysicsFXDrag : MonoBehaviour {
 	}
 
 	private List<Rigidbody> rigidbodies = new List<Rigidbody>();
-	private void LateUpdate() {
-		foreach (Rigidbody rb in rigidbodies) {
+	private void FixedUpdate() {
+		// A body destroyed inside the volume gets no exit event.
+		rigidbodies.RemoveAll(rb => rb == null);
+		// A body listed once per collider inside is still slowed once.
+		foreach (Rigidbody rb in new HashSet<Rigidbody>(rigidbodies)) {
 			ApplyDrag(rb);
 		}
 	}
@@ -29,15 +32,15 @@ public class VolumePhysicsFXDrag : MonoBehaviour {
 		if (other.gameObject.layer != LayerMask.NameToLayer ("LayerTKInteractive")) //Only registers LayerTKInteractive
 			return;
 
-		// A second enter from the same body adds a duplicate, and Remove clears only one copy.
-		rigidbodies.Add (other.GetComponent<Rigidbody>());
+		// Each collider of a body adds an entry, and its exit removes one.
+		rigidbodies.Add (other.attachedRigidbody);
 	}
 	
 	private void OnTriggerExit(Collider other){
 		if (other.gameObject.layer != LayerMask.NameToLayer ("LayerTKInteractive")) //Only registers LayerTKInteractive
 			return;
 
-		rigidbodies.Remove (other.GetComponent<Rigidbody>());
+		rigidbodies.Remove (other.attachedRigidbody);
 	}
 	#endregion
 

@@ -78,6 +78,7 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool isTrigger { get; set; }
+		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		// World-space axis-aligned box around the collider.
 		public abstract Bounds bounds { get; }

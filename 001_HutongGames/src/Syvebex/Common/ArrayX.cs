@@ -52,8 +52,8 @@ namespace Syvebex.Common
             while (1 < n)
             {
                 n--;
-                // The int overload excludes its upper bound, so k is always below n.
-                var k = Random.Range(0, n);
+                // The int overload excludes its upper bound, so k runs from 0 to n.
+                var k = Random.Range(0, n + 1);
                 var value = array[k];
                 array[k] = array[n];
                 array[n] = value;

@@ -191,7 +191,7 @@ namespace Syvebex.Common
 				return false;
 			}
 
-			return metadata[slot].exists;
+			return metadata != null && metadata[slot].exists;
 		}
 	}
 
@@ -859,16 +859,16 @@ namespace Syvebex.Common
 
 			#region Serialise Metadata
 			// Metadata changes only after the data write succeeds.
-			metadata[slot].exists			= true;
-			metadata[slot].header.title		= title;
-			metadata[slot].header.subtitle	= subtitle;
-			metadata[slot].header.details	= details;
-			metadata[slot].header.icon		= icon;
-			metadata[slot].header.iconData	= iconData;
-			metadata[slot].saveTime			= DateTime.Now;
-
 			try
 			{
+				metadata[slot].exists			= true;
+				metadata[slot].header.title		= title;
+				metadata[slot].header.subtitle	= subtitle;
+				metadata[slot].header.details	= details;
+				metadata[slot].header.icon		= icon;
+				metadata[slot].header.iconData	= iconData;
+				metadata[slot].saveTime			= DateTime.Now;
+
 				Serializer.SerializeToWriter(metadata, PrepareWriter(kMetadataSlot), log);
 				FlushWriter(kMetadataSlot);
 				if (!silent) Debug.LogFormat("SaveLoad wrote to \"{0}\".", filePaths[0]);
@@ -943,11 +943,11 @@ namespace Syvebex.Common
 				return Result.Delete | Result.Failure | Result.Subsystem;
 			}
 
-			// The slot is cleared even when the directory was missing.
-			metadata[slotIn] = default(Metadata);
-
 			try
 			{
+				// The slot is cleared even when the directory was missing.
+				metadata[slotIn] = default(Metadata);
+
 				var metadataWriter = PrepareWriter(kMetadataSlot);
 				Serializer.SerializeToWriter(metadata, metadataWriter, log);
 				FlushWriter(kMetadataSlot);

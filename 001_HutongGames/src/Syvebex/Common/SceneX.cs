@@ -140,14 +140,14 @@ oprimitive
 	{
 		if		(left.type != right.type)	return false;
 		else if	(left.prim != right.prim)	return false;
-		else if	(left.obj != right.obj)		return false;
+		else if	(!Equals(left.obj, right.obj))	return false;
 		return true;
 	}
 	public static bool		operator != (oprimitive left, oprimitive right)
 	{
 		if		(left.type != right.type)	return true;
 		else if	(left.prim != right.prim)	return true;
-		else if	(left.obj != right.obj)		return true;
+		else if	(!Equals(left.obj, right.obj))	return true;
 		return false;
 	}
 	public override bool	Equals(object obj)	{ return base.Equals(obj); }

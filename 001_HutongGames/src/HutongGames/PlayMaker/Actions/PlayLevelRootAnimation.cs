@@ -107,7 +107,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		private void OnAnimationComplete()
 		{
-			if (eventToVOFSM != string.Empty)
+			if (finishOnAnimComplete && eventToVOFSM != string.Empty)
 			{
 				GameController.Instance.VOFSM.SendEvent(eventToVOFSM);
 			}
