@@ -214,6 +214,7 @@ public class SaveLoadTests : IDisposable
 		Assert.Equal(Result.Metadata | Result.Failure | Result.Subsystem, Retain());
 		var meta = default(SaveLoad.Metadata);
 		Assert.False(SaveLoad.GetMetadata(ref meta));
+		Assert.False(SaveLoad.DataSavedInSlot());
 		SaveLoad.ResetMetadata();
 		Assert.Equal(Result.Metadata | Result.Save | Result.Success, Save(1));
 	}

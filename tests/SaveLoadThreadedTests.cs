@@ -219,6 +219,21 @@ public class SaveLoadThreadedTests : IDisposable
 		Assert.Equal(Result.Metadata | Result.Save | Result.Success, Save(1, 0));
 	}
 
+	// With the metadata unreadable, a threaded save or delete writes its data file but reports the metadata
+	// failure, and the worker takes the next call.
+	[Fact]
+	public void FailedMetadata_SaveAndDeleteFailAndTheWorkerCarriesOn()
+	{
+		var folder = Path.Combine(dir, SaveLoad.folderName);
+		Directory.CreateDirectory(folder);
+		File.WriteAllBytes(Path.Combine(folder, "Meta"), new byte[] { 0xFF });
+		Assert.Equal(Result.Metadata | Result.Failure | Result.Subsystem, Retain());
+		Assert.Equal(Result.Metadata | Result.Save | Result.Failure | Result.Subsystem, Save(1, 0));
+		Assert.Equal(Result.Metadata | Result.Delete | Result.Failure | Result.Subsystem,
+			Await(SaveLoad.Delete(Handle, 1, silent: true), Result.Delete));
+		Assert.Equal(Result.Load | Result.Success, Await(SaveLoad.Load(Handle, 0, silent: true), Result.Load));
+	}
+
 	[Fact]
 	public void Release_KeepsTheWorkerUntilTheLastAndIgnoresOverRelease()
 	{

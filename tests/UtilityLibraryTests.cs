@@ -98,6 +98,10 @@ public class UtilityLibraryTests
 		Assert.Equal(3, (int)s);
 		Assert.Equal("abc", (string)s);
 		Assert.Same(s.obj, s.Get());
+		// Equal strings built apart compare by value, as Equals and the hash do.
+		oprimitive built = new string(new[] { 'a', 'b', 'c' });
+		Assert.True(s == built && !(s != built));
+		Assert.Equal(s.GetHashCode(), built.GetHashCode());
 
 		var none = new oprimitive((string)null);
 		Assert.Equal(TypeCode.Empty, none.type);
