@@ -28,7 +28,7 @@ public class MenuAndProgressTests : System.IDisposable
 
 	// J1: Startup loads Main; the localisation comes from Resources; the controller finds its scene objects, hides
 	// the level, loads progress; the globals are set, the title FSM runs, and each load opens from black. A
-	// DontDestroyOnLoad object outlives a reload.
+	// second GlobalControllers removes itself and leaves the globals alone. A DontDestroyOnLoad object outlives a reload.
 	[Fact]
 	public void J1_StartupLoadsMainAndFadesInFromBlack()
 	{
@@ -47,6 +47,10 @@ public class MenuAndProgressTests : System.IDisposable
 		Assert.False(PlayMakerGlobals.Instance.Variables.GetFsmBool("WatchedIntro").Value);
 		Assert.Equal("Menu", GameScene.State(TitleFsm));
 		Assert.True(Menu("MainMenu").gameObject.activeInHierarchy);
+		var twin = Object.Instantiate(gc.Globals);
+		GameScene.Run("frames 2");
+		Assert.True(twin == null);
+		Assert.Same(gc.Globals.GetComponent<GlobalControllers>(), PlayMakerGlobals.Instance.Variables.GetFsmObject("GlobalController").Value);
 
 		var kept = GameObject.Find("Floor");
 		kept.AddComponent<DontDestroyOnLoad>();
@@ -112,8 +116,9 @@ public class MenuAndProgressTests : System.IDisposable
 		Assert.Equal(0, Game.Attainment.NumPuzzlesUnlocked);
 	}
 
-	// J2: a toggle cycles its label and sends its event; its tap shows and hides the buttons it names, fading;
-	// a disabled button greys and ignores taps; a group hides its buttons and then itself.
+	// J2: a toggle cycles its label and sends its event, and a second tap right after the first only fails; its tap
+	// shows and hides the buttons it names, fading; a disabled button greys and ignores taps; a group hides its
+	// buttons and then itself.
 	[Fact]
 	public void Buttons_ToggleCyclesAndButtonsAndGroupsFade()
 	{
@@ -139,6 +144,7 @@ public class MenuAndProgressTests : System.IDisposable
 		Assert.Equal(1f, Alpha(resume));
 		Assert.False(newGame.gameObject.activeSelf);
 		GameScene.Tap("14.04 0");
+		GameScene.Tap();
 		Assert.Equal("Subtitles: On", toggle.textMesh.text);
 		Assert.True(SubtitlesOn.Value);
 

@@ -330,7 +330,8 @@ public class PuzzleFlowTests : IDisposable
 		Assert.True(sw.CanToggle);
 	}
 
-	// Instant clips in a row are all posed at once; the state finishes after the frame.
+	// Instant clips in a row are all posed at once; the state finishes after the frame. Without finishOnAnimComplete
+	// the VO event goes out on entry only.
 	[Fact]
 	public void PlayLevelRootAnimation_InstantChainPosesAllInOneFrame()
 	{
@@ -352,6 +353,21 @@ public class PuzzleFlowTests : IDisposable
 		Assert.Equal("Pose", GameScene.State(f));
 		GameScene.Run("frames 2");
 		Assert.Equal("Posed", GameScene.State(f));
+
+		var vo = TestFsm("TestVO", "Once");
+		vo.AddState("Twice");
+		vo.AddTransition("Idle", "Cue", "Once");
+		vo.AddTransition("Once", "Cue", "Twice");
+		GC.LevelFSM.FsmVariables.GetFsmObject("VOFSM").Value = vo;
+		var g = TestFsm("TestCue", "Cue");
+		var cue = g.AddAction<PlayLevelRootAnimation>("Cue");
+		cue.clipData = Clip("AN_Test_Cue", 0.5f);
+		cue.track = "Cue";
+		cue.eventToVOFSM = "Cue";
+		g.SendEvent("Go");
+		Assert.Equal("Once", GameScene.State(vo));
+		GameScene.Run("wait 1");
+		Assert.Equal("Once", GameScene.State(vo));
 	}
 
 	// A Loop clip replays until a clip is queued behind it; a reversed clip runs from its end to its start.
@@ -533,6 +549,13 @@ public class PuzzleFlowTests : IDisposable
 		Assert.Equal(1f, clip.speed);
 		Assert.InRange(clip.time, clipAt, clipAt + 0.5f);
 		Assert.True(through);
+
+		// Paused in the menu room nothing is hidden, so resuming leaves the level hidden.
+		GC.ShowRoomMenu();
+		var log = Captured(() => { GC.Pause(); GameScene.Run("wait 0.5"); GC.Resume(); GameScene.Run("wait 0.5"); });
+		Assert.False(GC.LevelRoot.activeSelf);
+		Assert.True(GC.SubtitleContainer.gameObject.activeSelf);
+		Assert.DoesNotContain("[Exception]", log);
 	}
 
 	// J15: credits after the chapter: fade, level hidden, images in the current language cycling, names and titles
