@@ -54,6 +54,16 @@ static class GameScene
 			"head 11.63 30.96", "wait 1", "press Grab", "frames 2", "release Grab", "wait 1");
 	}
 
+	// What the action printed: the game's log lines.
+	public static string Captured(Action act)
+	{
+		var was = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try { act(); } finally { Console.SetOut(was); }
+		return log.ToString();
+	}
+
 	public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
 	{
 		Assert.True((expected - actual).magnitude <= tolerance, "expected " + V(expected) + ", got " + V(actual));

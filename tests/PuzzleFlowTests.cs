@@ -73,15 +73,6 @@ public class PuzzleFlowTests : IDisposable
 		return AudioClip.Create("VO_P1A_01_" + suffix, (int)(seconds * 44100), 1, 44100, false);
 	}
 
-	static string Captured(Action act)
-	{
-		var was = Console.Out;
-		var log = new StringWriter();
-		Console.SetOut(log);
-		try { act(); } finally { Console.SetOut(was); }
-		return log.ToString();
-	}
-
 	// Puzzle 2 jumped to, its switch and its slot done: chapter complete, then the credits.
 	static void ToCredits()
 	{
@@ -151,7 +142,7 @@ public class PuzzleFlowTests : IDisposable
 		p2.SendEvent("SwitchOn");
 		Assert.Equal("Spawn", GameScene.State(p2));
 
-		var log = Captured(() => { GC.PuzzleIndex++; GC.PuzzleIndex = -1; });
+		var log = GameScene.Captured(() => { GC.PuzzleIndex++; GC.PuzzleIndex = -1; });
 		Assert.Equal(2, log.Split(new[] { "Attempting to index puzzle that does not exist!" }, StringSplitOptions.None).Length - 1);
 		Assert.Equal(1, GC.PuzzleIndex);
 		Assert.False(p1.enabled);
@@ -552,7 +543,7 @@ public class PuzzleFlowTests : IDisposable
 
 		// Paused in the menu room nothing is hidden, so resuming leaves the level hidden.
 		GC.ShowRoomMenu();
-		var log = Captured(() => { GC.Pause(); GameScene.Run("wait 0.5"); GC.Resume(); GameScene.Run("wait 0.5"); });
+		var log = GameScene.Captured(() => { GC.Pause(); GameScene.Run("wait 0.5"); GC.Resume(); GameScene.Run("wait 0.5"); });
 		Assert.False(GC.LevelRoot.activeSelf);
 		Assert.True(GC.SubtitleContainer.gameObject.activeSelf);
 		Assert.DoesNotContain("[Exception]", log);

@@ -274,6 +274,36 @@ public class TelekinesisTests : IDisposable
 		Assert.InRange(Depth(cube), 1.9f, 2.3f);
 	}
 
+	// Rule: without a VO FSM nothing throws: the intro's end, the move on without a look-at receiver, Grab held at an
+	// object past a blocker or at a heavy one without the power, a held object pushed against the far end.
+	[Fact]
+	public void NoVoFsm_ClipEndsAttemptsAndFarEndThrowNothing()
+	{
+		NewGame();
+		GameController.Instance.LevelFSM.FsmVariables.GetFsmObject("VOFSM").Value = null;
+		var cube = Find("P1_Cube");
+		var tk = cube.GetComponent<TKInterativeObject>();
+		var log = GameScene.Captured(() => {
+			Run("wait 3");
+			var lc = GameController.Instance.LevelController;
+			lc.PuzzleMetaCurrent.puzzleLookAtReceiver = null;
+			lc.OnPuzzleTransitionNext();
+			tk.weight = TKInterativeObject.Weight.Heavy;
+			Grab(cube);
+			Wall(cube.transform.position, "LayerTKGlass").tag = "TagTKBlocker";
+			Grab(cube);
+			Assert.Null(Player.TKObject);
+			Object.Destroy(Find("P1").GetComponent<BoxCollider>());
+			tk.weight = TKInterativeObject.Weight.Lightweight;
+			Run("wait 1");
+			Grab(cube);
+			Run("head 0 -30.96", "axis ZDepth -1", "wait 5");
+		});
+		Assert.Same(cube, Player.TKObject);
+		Assert.InRange(Depth(cube), 23.6f, 24.1f);
+		Assert.DoesNotContain("[Exception]", log);
+	}
+
 	// Rule: a target plane in the gaze sets the held depth; a clampMaxOnly plane only caps it.
 	[Fact]
 	public void TargetPlane_SetsDepthOrCapsIt()
