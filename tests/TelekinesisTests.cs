@@ -676,8 +676,8 @@ public class TelekinesisTests : IDisposable
 		Assert.Equal(0, animator.KeyPoseIndex);
 	}
 
-	// J13: the loading curtain reports itself shown once; KeyPoseAnimatorSetIndex waits for its pose, with the
-	// bodies below kinematic meanwhile.
+	// J13: the loading curtain reports itself shown once each time it is shown; KeyPoseAnimatorSetIndex waits for
+	// its pose, with the bodies below kinematic meanwhile; a pose asked for while one is under way is refused.
 	[Fact]
 	public void KeyPoseAction_WaitsForPoseAndLoadingCurtainReportsShown()
 	{
@@ -696,6 +696,11 @@ public class TelekinesisTests : IDisposable
 		curtain.ShowLoadingScreen(true);
 		Run("wait 1");
 		Assert.Equal(1, shown);
+		curtain.ShowLoadingScreen(false);
+		Run("wait 1");
+		curtain.ShowLoadingScreen(true);
+		Run("wait 1");
+		Assert.Equal(2, shown);
 		GameScene.Near(raised, p1.transform.localPosition, 1e-3f);
 
 		var action = RunAction<KeyPoseAnimatorSetIndex>(a => {
@@ -711,5 +716,10 @@ public class TelekinesisTests : IDisposable
 		Assert.Equal("Done", GameScene.State(action));
 		Assert.False(cube.isKinematic);
 		GameScene.Near(Vector3.zero, p1.transform.localPosition, 1e-3f);
+
+		Assert.True(animator.AnimateToPose(1));
+		Assert.False(animator.AnimateToPose(0));
+		Run("wait 1");
+		GameScene.Near(raised, p1.transform.localPosition, 1e-3f);
 	}
 }
