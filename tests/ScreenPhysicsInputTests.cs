@@ -140,7 +140,7 @@ public class ScreenPhysicsInputTests : IDisposable
 
 	// Followers: FollowRotation keeps still inside minDiff, snaps back to maxDiff beyond it, eases between, on the
 	// chosen axes, by default after the head's right eye; IKTarget follows with offsets in the followed object's
-	// space, by path, the second follow winning. Spinners turn at degrees a second; a disabled Rotate hands its
+	// space, by path (waiting for a path not yet there), the second follow winning. Spinners turn at degrees a second; a disabled Rotate hands its
 	// spin to its body, now dynamic.
 	[Fact]
 	public void Followers_AndSpinners()
@@ -170,6 +170,8 @@ public class ScreenPhysicsInputTests : IDisposable
 		ik.followTransformPath = "Hand";
 		ik.followTransformOffset = new Vector3(0f, 0f, 1f);
 		ik.followTransformOffsetRotation = new Vector3(0f, 90f, 0f);
+		var waiting = Obj("IKWaiting").AddComponent<IKTarget>();
+		waiting.followTransformPath = "Elbow";
 
 		var cursor = Obj("WaitCursor").AddComponent<OVRWaitCursor>();
 		var fan = Obj("Fan").AddComponent<Rotate>();
@@ -177,7 +179,7 @@ public class ScreenPhysicsInputTests : IDisposable
 		var body = fan.gameObject.AddComponent<Rigidbody>();
 		body.isKinematic = true;
 
-		PlayerLoop.Frame();
+		Assert.DoesNotContain("[Exception]", GameScene.Captured(() => PlayerLoop.Frame()));
 		Assert.Equal(20f, far.eulerAngles.y, 2);
 		Assert.Equal(0f, far.eulerAngles.x, 2);
 		Assert.Equal(25f + 18.75f / 60f, mid.eulerAngles.y, 2);
@@ -188,7 +190,9 @@ public class ScreenPhysicsInputTests : IDisposable
 		Assert.Equal(180f, ik.transform.eulerAngles.y, 2);
 		ik.followTransform2 = Obj("Foot").transform;
 		ik.followTransformOffset2 = Vector3.up;
+		var elbow = Obj("Elbow").transform;
 		PlayerLoop.Frames(59);
+		Assert.Same(elbow, waiting.followTransform);
 		GameScene.Near(Vector3.up, ik.transform.position, 1e-3f);
 		Assert.Equal(300f, cursor.transform.eulerAngles.z, 1);
 		Assert.Equal(45f, fan.transform.eulerAngles.y, 1);
@@ -382,7 +386,8 @@ public class ScreenPhysicsInputTests : IDisposable
 	}
 
 	// J18: a crate dropped into 2 m of water splashes (the fast entry sound), is counted in the volume and, after
-	// touching the bottom, bobs at the surface; a drag volume slows a body by the square of its speed.
+	// touching the bottom, bobs at the surface; a drag volume slows a body by the square of its speed, per physics step
+	// and once however many of its colliders entered.
 	[Fact]
 	public void J18_CrateSplashesAndFloats_DragSlows()
 	{
@@ -412,6 +417,23 @@ public class ScreenPhysicsInputTests : IDisposable
 		PlayerLoop.Frames(60);
 		Assert.InRange(slowed.velocity.x, 2.6f, 3.0f);
 		Assert.Equal(4f, ignored.velocity.x, 4);
+
+		var many = Body("Many", new Vector3(-20f, 40f, 0f));
+		many.useGravity = false;
+		many.velocity = new Vector3(4f, 0f, 0f);
+		var part = Obj("Part", typeof(BoxCollider));
+		part.layer = many.gameObject.layer;
+		part.transform.parent = many.transform;
+		foreach (var c in new Collider[] { many.GetComponent<Collider>(), many.gameObject.AddComponent<BoxCollider>(), part.GetComponent<Collider>() })
+			drag.SendMessage("OnTriggerEnter", c);
+		PlayerLoop.deltaTime = 1f / 120f;
+		try {
+			var log = GameScene.Captured(() => PlayerLoop.Frames(120));
+			Assert.DoesNotContain("[Exception]", log);
+		} finally {
+			PlayerLoop.deltaTime = 1f / 60f;
+		}
+		Assert.InRange(many.velocity.x, 2.6f, 3.0f);
 	}
 
 	// Water rules: a repeat enter is not counted twice, other layers are ignored, a slow entry plays the slow
