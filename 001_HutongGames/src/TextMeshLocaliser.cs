@@ -58,7 +58,6 @@ public class TextMeshLocaliser : MonoBehaviour
             // The shader is kept from the current material so rendering stays the same and only
             // the font texture changes.
             material.shader = meshRender.material.shader;
-            Destroy(meshRender.material);
             meshRender.material = material;
         }
     }
