@@ -165,6 +165,10 @@ public class SaveLoadTests : IDisposable
 		Assert.True(SaveLoad.initialised);
 		SaveLoad.Release(true);
 		Assert.False(SaveLoad.initialised);
+
+		// Outside play mode nothing dispatches a worker's result, so a threaded Retain runs unthreaded.
+		Assert.Equal(Result.Metadata | Result.Success, SaveLoad.Retain(2, silent: true));
+		Assert.False(SaveLoad.busy);
 	}
 
 	[Fact]

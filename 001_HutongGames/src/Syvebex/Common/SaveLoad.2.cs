@@ -96,6 +96,10 @@ namespace Syvebex.Common
 			if (slotQty < 1 || slotQty > 10)
 				throw new ArgumentOutOfRangeException("slotQtyIn");
 
+			// DispatchRunner.Update does not run outside play mode, so the metadata result would
+			// never be dispatched and SaveLoad would stay busy.
+			if (!Application.isPlaying) unthreaded = true;
+
 			// The count goes up before the check. Because of that, even these early returns need a
 			// matching Release. Only the first retain initialises.
 			if (retentions++ > 0 || busy)
