@@ -140,8 +140,8 @@ public class ScreenPhysicsInputTests : IDisposable
 
 	// Followers: FollowRotation keeps still inside minDiff, snaps back to maxDiff beyond it, eases between, on the
 	// chosen axes, by default after the head's right eye; IKTarget follows with offsets in the followed object's
-	// space, by path (waiting for a path not yet there), the second follow winning. Spinners turn at degrees a second; a disabled Rotate hands its
-	// spin to its body, now dynamic.
+	// space, by path (waiting for a path not yet there), the second follow winning. Spinners turn at degrees a
+	// second; a disabled Rotate hands its spin to its body, now dynamic.
 	[Fact]
 	public void Followers_AndSpinners()
 	{
